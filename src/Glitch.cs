@@ -1,0 +1,19 @@
+using UnityEngine;
+/// <summary>
+/// Has no behaviour; adding it changes nothing.
+/// </summary>
+public class Glitch : MonoBehaviour
+{
+	// Use this for initialization
+	void Start ()
+	{
+	
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+	
+	}
+    
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour; adding it changes nothing.
+/// </summary>
+public class UniversalFader : MonoBehaviour {
+}
