@@ -10,7 +10,7 @@ public class HierarchyVariables : MonoBehaviour {
 	/// </summary>
 	Dictionary<Type, Dictionary<string, object>> vars = new Dictionary<Type, Dictionary<string, object>>();
 	
-	public T GetVal<T>(string name, T def)
+	public T GetVal<T>(string name, T def = default(T))
 	{
 		if (!vars.ContainsKey (typeof(T))) {
 			vars.Add (typeof(T), new Dictionary<string, object>());

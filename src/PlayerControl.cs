@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using RootMotion.FinalIK;
 using UnityEngine.VR;
 using UnityEngine.UI;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// Builds the camera rig for the chosen display device at start.

@@ -89,6 +89,20 @@ public class PlayerInteraction : MonoBehaviour
         Health = 100;
     }
 
+    void Update()
+    {
+        RaycastHit hit;
+        highlightedItem = Physics.Raycast(PlayerHead.HeadRay, out hit) ? hit.collider.GetComponentInParent<GravItem>() : null;
+        if (highlightedItem == null || !highlightedItem.Active)
+            return;
+        highlightedItem.Highlight = true;
+        if (Input.GetButtonDown("Fire1") && heldItem == null && !gravGrabbing)
+        {
+            gravGrabbing = true;
+            StartCoroutine(GravGrab(highlightedItem));
+        }
+    }
+
     void OnCameraEvent(string e)
     {
         switch(e)

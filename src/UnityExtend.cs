@@ -61,13 +61,13 @@ public static class UnityExtend {
 		public Vector3 velocity;
 	}
 
-	public static Vector3 Random(Vector3 source, bool bidir) {
+	public static Vector3 Random(this Vector3 source, bool bidir) {
 		return new Vector3(UnityEngine.Random.Range(bidir ? -source.x : 0f, source.x),
 		                   UnityEngine.Random.Range(bidir ? -source.y : 0f, source.y),
 		                   UnityEngine.Random.Range(bidir ? -source.z : 0f, source.z));
 	}
 
-	public static Vector3 MultiplyComponents(Vector3 a, Vector3 b) {
+	public static Vector3 MultiplyComponents(this Vector3 a, Vector3 b) {
 		return new Vector3 (a.x * b.x, a.y * b.y, a.z * b.z);
 	}
 
@@ -76,7 +76,7 @@ public static class UnityExtend {
 		return new Vector3 (a.x / b.x, a.y / b.y, a.z / b.z);
 	}
 
-	public static int Count(string str, char ch) {
+	public static int Count(this string str, char ch) {
 		int len = 0;
 		foreach (char c in str) if (c == ch) len++;
 		return len;

@@ -11,12 +11,13 @@ namespace HutongGames.PlayMaker.Actions
         public FsmOwnerDefault Root;
 
         /// <summary>
-        /// This action only logs an error and pauses the editor; it triggers nothing.
+        /// Triggers every event target on Root and its children.
         /// </summary>
         public override void OnEnter()
         {
-			Debug.LogError("BroadcastTriggerEventTarget not implemented");
-			Debug.Break();
+			foreach (IEventTarget target in Fsm.GetOwnerDefaultTarget(Root).GetComponentsInChildren<IEventTarget>())
+				target.Trigger();
+			Finish();
         }
 	}
 }
