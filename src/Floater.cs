@@ -31,12 +31,10 @@ public class Floater : MonoBehaviour {
 	}
 	private void Awake() {
 		GetComponent<ParticleSystem>().enableEmission = false;
-		// EmitSurface is still unset here, so this stores the stored side (zero) and the first
-		// FixedUpdate after lookup fires one crossing.
+		EmitSurface = transform.parent.Find(EmitSurfaceName);
 		currentSide = CalcSide();
 		origLightIntensity = GetComponent<Light>().intensity;
 		SetColor(ActiveColor);
-		EmitSurface = transform.parent.Find(EmitSurfaceName);
 	}
 	private IEnumerator Start() {
 		yield return new WaitForFixedUpdate();

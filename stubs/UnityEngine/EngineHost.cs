@@ -421,7 +421,9 @@ namespace UnityEngine
                 RunInvokes();
                 RunRoutines(Phase.Update);
                 ModulesUpdate();
-                foreach (MonoBehaviour mb in Behaviours()) if (Running(mb) && mb.started) Call(mb, "LateUpdate", null, false);
+                // Objects made during Update start before the frame ends (documented), so before LateUpdate and rendering.
+                foreach (MonoBehaviour mb in Behaviours())
+                    if (Running(mb)) { StartIfNeeded(mb); if (Running(mb)) Call(mb, "LateUpdate", null, false); }
                 RenderStep();
                 RunRoutines(Phase.EndOfFrame);
                 ProcessDestroys();
