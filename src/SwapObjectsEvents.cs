@@ -66,6 +66,7 @@ public class SwapObjectsEvents : FsmStateAction
             return;
 
         cachedSO = fb;
+        cachedGO = go;
 
         fb.OnKeysChanged += so_OnKeysChanged;
         eventsRegistered = true;

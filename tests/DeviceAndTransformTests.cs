@@ -31,7 +31,7 @@ public class DeviceAndTransformTests : World, IDisposable
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
-    // The relay's statics outlive a scene.
+    // Relay statics outlive scenes.
     static void NoHands()
     {
         R.Controllers = new Device[0];
@@ -69,10 +69,9 @@ public class DeviceAndTransformTests : World, IDisposable
         Assert.Equal(30f, a.transform.localEulerAngles.y, 2);
         Near(Vector3.one * 1.3f, a.transform.localScale);
         Near(V(0.5f, 0, 0), b.transform.localPosition);
-        float n = Mathf.PerlinNoise(1f, b.perlinSeed);
-        Near(Vector3.one * (1 + n), b.transform.localScale);
+        Near(Vector3.one * (1 + Mathf.PerlinNoise(1, b.perlinSeed)), b.transform.localScale);
         Vector3 cb = c.BasePos, pos = c.transform.localPosition;
-        Assert.True(cb.x > 0 && cb.x <= 1 && cb.y > 0 && cb.y <= 1 && cb.z > 0 && cb.z <= 1, cb.ToString());
+        Assert.True(Mathf.Min(cb.x, cb.y, cb.z) > 0 && Mathf.Max(cb.x, cb.y, cb.z) <= 1, cb.ToString());
         Assert.True((pos - cb).magnitude <= 1.0001f && pos != cb);
         a.SetPosition(V(10, 0, 0));
         a.SetRotation(Yaw(90));
@@ -195,7 +194,7 @@ public class DeviceAndTransformTests : World, IDisposable
     {
         NoHands();
         Image img = null;
-        EngineHost.RegisterLevel("Calibration", () =>
+        EngineHost.RegisterLevel("Calib", () =>
         {
             img = new GameObject("Fill").AddComponent<Image>();
             new GameObject("Calib").AddComponent<SetupOculusCalibration>().image = img;
@@ -203,11 +202,7 @@ public class DeviceAndTransformTests : World, IDisposable
         EngineHost.RegisterLevel("Start", () => new GameObject("Next"));
         InputController.SetDisplayDevice(Disp.Rift);
         File.WriteAllText("RenderScale", "0.75");
-        try
-        {
-            EngineHost.LoadFirstLevel();
-            Run(1);
-        }
+        try { EngineHost.LoadFirstLevel(); Run(1); }
         finally { File.Delete("RenderScale"); }
         Assert.Equal(0.75f, VRSettings.renderScale);
         InputTracking.SetLocalPose(VRNode.Head, V(1, 0, 2), Quaternion.identity);
@@ -257,7 +252,8 @@ public class DeviceAndTransformTests : World, IDisposable
             {
                 HandPoseTarget t = Make<HandPoseTarget>(side + "Target", V(0, 0, 0), body.transform);
                 t.Side = side;
-                restL = restL ?? (t.RestingHand = Make<Transform>("Rest", V(0, 0, 0), t.transform));
+                t.RestingHand = Make<Transform>("Rest", V(0, 0, 0), t.transform);
+                restL = restL ?? t.RestingHand;
             }
         });
         IKEffector l = ik.leftHandEffector;

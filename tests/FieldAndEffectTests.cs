@@ -29,18 +29,18 @@ public class FieldAndEffectTests : World, IDisposable
         {
             Make<PlayerHead>("Head", V(0, -1, -2));
             Transform room = Make<Transform>("Room", V(0, 0, 0));
-            Make<Transform>("Surface", V(0, 0, 0)).SetParent(room);
+            Make<Transform>("S", V(0, 0, 0)).SetParent(room);
             Rigidbody rb = Make<Rigidbody>("Floater", V(0, 1, 0), typeof(ParticleSystem), typeof(Light), typeof(Renderer), typeof(AudioSource));
             rb.transform.SetParent(room);
             rb.useGravity = false;
             rb.drag = 1;
             rb.GetComponent<Light>().intensity = 2;
             f = rb.gameObject.AddComponent<Floater>();
-            f.AttractForce = 1; f.MinMagnitude = 0.5f; f.Distance = 2; f.EmitSurfaceName = "Surface";
-            f.ActiveColor = Color.red; f.PierceSoundClips = new List<AudioClip> { Clip("pierce") }; f.RoomObject = room.gameObject;
+            f.AttractForce = 1; f.MinMagnitude = 0.5f; f.Distance = 2; f.EmitSurfaceName = "S";
+            f.ActiveColor = Color.red; f.PierceSoundClips = new List<AudioClip> { Clip("p") }; f.RoomObject = room.gameObject;
         });
-        Light light = f.GetComponent<Light>();
-        ParticleSystem ps = f.GetComponent<ParticleSystem>();
+        var light = f.GetComponent<Light>();
+        var ps = f.GetComponent<ParticleSystem>();
         Assert.Equal(new Color(1, 0, 0, 0.5f), f.GetComponent<Renderer>().material.GetColor("_TintColor"));
         Assert.True(light.color == Color.red && light.intensity == 2 && !ps.enableEmission);
         Run(1);
@@ -85,7 +85,7 @@ public class FieldAndEffectTests : World, IDisposable
         Run(25);
         Vector3 target = V(0, 0, 1.5f);
         Assert.True(Vector3.Distance(far.position, target) < 4.8f && Vector3.Distance(near.position, target) > 0.3f);
-        AudioSource src = far.GetComponent<AudioSource>();
+        var src = far.GetComponent<AudioSource>();
         Assert.True(src.isPlaying && clips.Contains(src.clip));
         Assert.Equal(Color.green, orb.GetComponentInChildren<ParticleSystem>().startColor);
         Assert.Equal(Color.green, orb.GetComponentInChildren<SphereVolume>().volumeColor);
@@ -122,8 +122,8 @@ public class FieldAndEffectTests : World, IDisposable
     [Fact]
     public void ForceFieldObjectAsksEachFieldInOrderEveryStep()
     {
-        List<string> log = new List<string>();
-        Halve halve = new Halve();
+        var log = new List<string>();
+        var halve = new Halve();
         ForceFieldControl f1 = null, f2 = null;
         ForceFieldObject o1 = null, o2 = null;
         Scene(() =>
@@ -174,7 +174,7 @@ public class FieldAndEffectTests : World, IDisposable
     {
         RenderWorldspacePoints scan = null;
         EmitWorldspacePointsParticles emit = null;
-        Shader depth = Shader.Find("Hidden/Depth");
+        Shader depth = Shader.Find("Depth");
         Color Col(int x, int y) { return new Color32((byte)(x * 30), (byte)(y * 30), 7, 255); }
         Camera.HostRender = (cam, shader) =>
         {
@@ -186,15 +186,14 @@ public class FieldAndEffectTests : World, IDisposable
         };
         Scene(() =>
         {
-            Camera eye = Make<Camera>("Eye", V(0, 1, 0));
-            eye.fieldOfView = 90; eye.farClipPlane = 100;
-            scan = Make<RenderWorldspacePoints>("Scanner", V(0, 0, 0), typeof(Camera));
-            scan.SourceCamera = eye; scan.DepthShader = depth; scan.Resolution = new Vector2(8, 8);
-            emit = Make<EmitWorldspacePointsParticles>("Emitter", V(0, 0, 0), typeof(ParticleSystem));
+            Camera own = Make<Camera>("Scan", V(0, 0, 0));
+            own.fieldOfView = 90; own.farClipPlane = 100;
+            scan = own.gameObject.AddComponent<RenderWorldspacePoints>();
+            scan.SourceCamera = Make<Camera>("Eye", V(0, 1, 0)); scan.DepthShader = depth; scan.Resolution = new Vector2(8, 8);
+            emit = Make<EmitWorldspacePointsParticles>("Emit", V(0, 0, 0), typeof(ParticleSystem));
             emit.worldspacePointRenderer = scan; emit.particleSystem = emit.GetComponent<ParticleSystem>();
             emit.ParticleSize = 0.01f; emit.DecimateBackgroundPoints = true;
         });
-        scan.GetComponent<Camera>().fieldOfView = 90; scan.GetComponent<Camera>().farClipPlane = 100;
         var pts = scan.Render();
         var p = pts[2 * 8 + 4];
         Assert.Equal(20f, p.distance, 3);

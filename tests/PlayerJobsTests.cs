@@ -109,8 +109,7 @@ public class PlayerJobsTests : World
             e.particleSystem = pts.AddComponent<ParticleSystem>();
             music = new GameObject("Music").AddComponent<MusicComposer>();
             health = Fsm(Obj("Health", q.go.transform, Vector3.zero));
-            FsmState s = health.Fsm.AddState("Idle");
-            s.AddTransition("hurt", "Chain");
+            health.Fsm.AddState("Idle").AddTransition("hurt", "Chain");
             health.Fsm.AddState("Chain", Hp(SetPlayerHealth.Mode.Set, 50), Hp(SetPlayerHealth.Mode.Add, 10),
                 Hp(SetPlayerHealth.Mode.Sub, 20), Hp(SetPlayerHealth.Mode.Hurt, 5)).AddTransition("kill", "Kill");
             health.Fsm.AddState("Kill", Hp(SetPlayerHealth.Mode.Hurt, 35)).AddTransition("die", "Die");
@@ -238,6 +237,7 @@ public class PlayerJobsTests : World
         Assert.Same(item, p.pi.HeldItem);
         Assert.Same(item.gameObject, FsmVariables.GlobalVariables.GetFsmGameObject("HeldItem").Value);
         Assert.Equal("Held", status.Fsm.ActiveStateName);
+        Assert.Equal(0f, item.GetComponent<Renderer>().material.GetFloat("_Visibility"));
 
         p.pi.SwapHeldItem();
         EngineHost.RunFrames(1);

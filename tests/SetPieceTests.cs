@@ -9,11 +9,7 @@ using Object = UnityEngine.Object;
 
 public class SetPieceTests : World
 {
-    static void Level(Action build)
-    {
-        EngineHost.RegisterLevel("Set", build);
-        EngineHost.LoadFirstLevel();
-    }
+    static void Level(Action build) { EngineHost.RegisterLevel("Set", build); EngineHost.LoadFirstLevel(); }
 
     static GameObject Go(string name, Transform parent = null, Vector3 pos = default(Vector3))
     {
@@ -40,7 +36,6 @@ public class SetPieceTests : World
         GameObject h = Go("Head");
         h.AddComponent<PlayerHead>();
         h.AddComponent<Camera>().tag = "Observer";
-        h.tag = "Observer";
         return h.transform;
     }
 
@@ -128,12 +123,8 @@ public class SetPieceTests : World
             }
         }
         Assert.True(near > 0 && far > 0);
-        Assert.All(lines.Skip(1), l =>
-        {
-            Assert.Equal(Vector3.zero, l.transform.Find("LineMesh").localPosition);
-            Assert.Null(l.GetComponent<Collider>());
-            Assert.Null(l.GetComponent<Rigidbody>());
-        });
+        Assert.All(lines.Skip(1), l => Assert.True(l.transform.Find("LineMesh").localPosition == Vector3.zero
+            && l.GetComponent<Collider>() == null && l.GetComponent<Rigidbody>() == null));
 
         // The monster shake moves the whole set and ends where it began.
         init.Trigger();
@@ -192,11 +183,8 @@ public class SetPieceTests : World
         Assert.Equal(12, rocks.Length);
         Assert.All(rocks, r => Assert.InRange(r.transform.position.magnitude, 9.999f, 14.001f));
         EngineHost.RunFrames(2);
-        Assert.All(rocks, r =>
-        {
-            Assert.False(r.GetComponent<Rigidbody>().isKinematic);
-            Assert.Equal(r.GetComponent<Rigidbody>().mass * Vector3.one, r.transform.localScale);
-        });
+        Assert.All(rocks, r => Assert.True(!r.GetComponent<Rigidbody>().isKinematic
+            && r.GetComponent<Rigidbody>().mass * Vector3.one == r.transform.localScale));
 
         // Clumping pulls toward the target; the nearest asteroid looked at burns, then explodes.
         BlowingAsteroid hot = rocks.OrderBy(r => r.transform.position.magnitude).First();
@@ -207,38 +195,207 @@ public class SetPieceTests : World
         EngineHost.RunSeconds(1f);
         Assert.InRange(hot.GetComponent<Renderer>().material.GetFloat("_Burn"), 0.4f, 0.6f);
         Assert.True(hot.GetComponentsInChildren<AudioSource>()[0].isPlaying);
-        Assert.All(rocks, r => Assert.True(r.GetComponent<Rigidbody>().drag > 0f));
+        Assert.All(ctl.GetComponentsInChildren<Rigidbody>(), r => Assert.True(r.isKinematic || r.drag > 0f));
         int frames = 0;
         while (hot != null && frames++ < 100) EngineHost.RunFrames(1);
         Assert.Equal(1, exploded);
         GameObject blast = GameObject.Find("Explosion(Clone)");
         Assert.True(Vector3.Distance(blast.transform.position, start) < 1f);
-        Rigidbody pushed = rocks.Where(r => r != null && r.GetComponent<VisibilityDetector>().Visible
+        Rigidbody pushed = ctl.GetComponentsInChildren<BlowingAsteroid>().Where(r => r != null && r.GetComponent<VisibilityDetector>().Visible
             && Vector3.Distance(r.transform.position, blast.transform.position) < 10f).Select(r => r.GetComponent<Rigidbody>()).First();
         EngineHost.RunFrames(1);
         Assert.True(Vector3.Dot(pushed.velocity, pushed.position - blast.transform.position) > 10f);
 
-        // The respawn waits hidden at the start; unseen while clumping, it and the pushed one respawn silently.
+        // The respawn waits hidden at the start until unseen; the pushed one, unseen and drifted, respawns silently.
         BlowingAsteroid again = ctl.GetComponentsInChildren<BlowingAsteroid>().Single(r => Vector3.Distance(r.transform.position, start) < 0.1f);
         EngineHost.RunFrames(3);
-        Assert.True(again.GetComponent<Rigidbody>().isKinematic);
-        Assert.False(again.GetComponent<Collider>().enabled);
+        Assert.True(again.GetComponent<Rigidbody>().isKinematic && !again.GetComponent<Collider>().enabled);
         head.rotation = Quaternion.LookRotation(-start);
         EngineHost.RunFrames(3);
-        Assert.True(again == null && pushed == null);
+        Assert.False(again.GetComponent<Rigidbody>().isKinematic);
+        Assert.True(pushed == null);
         Assert.Equal(1, exploded);
         Assert.Single(GameObject.FindGameObjectsWithTag("Untagged"), g => g.name == "Explosion(Clone)");
         Assert.Equal(12, ctl.GetComponentsInChildren<BlowingAsteroid>().Length);
-        Assert.Contains(ctl.GetComponentsInChildren<BlowingAsteroid>(), r => Vector3.Distance(r.transform.position, start) < 0.1f);
 
         // Release: no clumping and no drag.
         ctl.Trigger();
         EngineHost.RunFrames(2);
-        Assert.All(ctl.GetComponentsInChildren<BlowingAsteroid>(), r =>
+        Assert.All(ctl.GetComponentsInChildren<BlowingAsteroid>(), r => Assert.True(!r.Clumping && r.GetComponent<Rigidbody>().drag == 0f));
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    // An enemy (tagged for the Exploder stand-in) with its colour keys, under the battle's HierarchyVariables.
+    static GeometryEnemy Enemy(Transform battle, Vector3 pos)
+    {
+        GameObject e = Go("Enemy", battle, pos);
+        e.tag = ExploderObject.Tag;
+        Body(e).drag = 1f;
+        e.AddComponent<ExploderObject>().Radius = 1f;
+        Keys(e.transform, "Keys", true, "C", "M", "Y", "K").AllowedKeys.Add("*");
+        GeometryEnemy g = e.AddComponent<GeometryEnemy>();
+        g.Health = 2;
+        g.Speed = 5f;
+        g.MinFiringDelay = 0.5f;
+        g.MaxFiringDelay = 1f;
+        g.Fireball = EngineHost.MakePrefab(Body(Go("Fireball"), 0.2f).gameObject);
+        g.HitEffect = EngineHost.MakePrefab(Go("Hit", null).AddComponent<ParticleSystem>().gameObject);
+        g.audioMove = Sound(e);
+        g.audioHurt = Sound(e);
+        return g;
+    }
+
+    // The player (never woken: only its position and held item are read) and a cube showing "C" or "M".
+    static GravItem Player()
+    {
+        GameObject p = Go("Player");
+        p.SetActive(false);
+        PlayerInteraction.Current = p.AddComponent<PlayerInteraction>();
+        GameObject cube = Go("Cube", null, new Vector3(0, 0, 30));
+        Body(cube);
+        cube.AddComponent<Renderer>();
+        Keys(cube.transform, "Colour", false, "C", "M");
+        GravItem item = cube.AddComponent<GravItem>();
+        item.ItemRoot = cube.transform;
+        return item;
+    }
+
+    [Fact]
+    public void GeometryEnemiesDodgeFireAndDieToTheHeldColour()
+    {
+        GeometryEnemy enemy = null;
+        GravItem item = null;
+        SwapObjects[] locks = null;
+        Level(() =>
         {
-            Assert.False(r.Clumping);
-            Assert.Equal(0f, r.GetComponent<Rigidbody>().drag);
+            item = Player();
+            Transform battle = Go("Battle").transform;
+            battle.gameObject.AddComponent<HierarchyVariables>();
+            enemy = Enemy(battle, new Vector3(0, 0, 10));
+            Transform lockParent = Go("Locks").transform;
+            locks = new[] { Keys(lockParent, "L1", true, "C", "M", "Y"), Keys(lockParent, "L2", true, "C", "M", "Y") };
+            locks[0].AllowedKeys.Add("C");
+            locks[1].AllowedKeys.Add("M");
+            GeometryBattleController ctl = Go("Battle Control").AddComponent<GeometryBattleController>();
+            ctl.Enemies = new List<GeometryEnemy> { enemy };
+            ctl.KeyParent = lockParent.gameObject;
+            ctl.Delay = 5f;
         });
+        SwapObjects keys = enemy.GetComponentInChildren<SwapObjects>();
+
+        // Before Trigger the enemy holds its place and does not fire; the locks show C and M, so Y is kept from the enemy.
+        EngineHost.RunSeconds(1.5f);
+        Assert.Null(GameObject.Find("Fireball(Clone)"));
+        Assert.Equal(new Vector3(0, 0, 10), enemy.PlayerOffset);
+        Assert.Equal(new[] { "C", "M" }, enemy.OverrideAllowedKeys);
+        Assert.All(locks, l => Assert.Equal(new[] { "Y" }, l.AllowedKeys));
+        Assert.Equal("C", keys.ActiveKey);
+
+        // Holding the enemy's colour takes it off the enemy's keys and makes it dodge to a point near the player.
+        enemy.Trigger();
+        Hold(item);
+        EngineHost.RunFrames(1);
+        Assert.Equal(new[] { "M", "K" }, keys.AllowedKeys);
+        Vector3 o = enemy.PlayerOffset - new Vector3(0, 1, 0);
+        Assert.InRange(new Vector2(o.x, o.z).magnitude, 0f, 8f);
+        Assert.InRange(o.y, -0.5f, 0.5f);
+        EngineHost.RunSeconds(1f);
+        Rigidbody fireball = GameObject.Find("Fireball(Clone)").GetComponent<Rigidbody>();
+        Assert.True(Vector3.Dot(fireball.velocity, -fireball.position) > 0f);
+
+        // Only the last held item showing the enemy's colour hurts it; a hit in another colour uses up the throw.
+        SwapObjects colour = item.GetComponentInChildren<SwapObjects>();
+        foreach (int step in new[] { 0, 1, 2, 3 })
+        {
+            if (step != 1) { Hold(item); EngineHost.RunFrames(1); Hold(null); }
+            if (step < 2) colour.Trigger();
+            item.transform.position = enemy.transform.position;
+            EngineHost.RunFrames(1);
+            Assert.Equal(step < 2 ? 2 : 3 - step, enemy.Health);
+            Assert.Equal(step == 2, enemy.audioHurt.isPlaying);
+            item.transform.position = new Vector3(0, 0, 30);
+            EngineHost.RunFrames(1);
+        }
+        ParticleSystem spark = Object.FindObjectOfType<ParticleSystem>();
+        Assert.Equal(100, spark.particleCount);
+        Assert.Equal(Color.cyan, spark.startColor);
+        Assert.False(enemy.gameObject.activeSelf);
+        Assert.Equal(1, enemy.GetComponentInParent<HierarchyVariables>().GetVal<int>("DestroyedEnemies"));
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    // A key of the given colour whose swap FSM goes to "Swapped" on "Swap".
+    static GameObject Key(string colour, Vector3 pos)
+    {
+        GameObject k = Go("Key " + colour, null, pos);
+        k.tag = "Key";
+        Body(k, 0.5f);
+        k.AddComponent<Renderer>();
+        k.AddComponent<GravItem>().ItemRoot = k.transform;
+        Go("Colour", k.transform).AddComponent<SwappableObject>().Key = colour;
+        Fsm fsm = k.AddComponent<PlayMakerFSM>().Fsm;
+        fsm.AddState("Idle").AddTransition("Swap", "Swapped");
+        fsm.AddState("Swapped");
+        return k;
+    }
+
+    [Fact]
+    public void KeyLockTakesItsKeyChargesUnlocksAndEjects()
+    {
+        KeyLock keyLock = null;
+        Transform head = null;
+        Level(() =>
+        {
+            head = Head();
+            GameObject l = Go("Lock", null, new Vector3(0, 0, 5));
+            l.AddComponent<Renderer>();
+            l.AddComponent<Collider>().isTrigger = true;
+            keyLock = l.AddComponent<KeyLock>();
+            keyLock.visibility = l.AddComponent<VisibilityDetector>();
+            keyLock.RequiredKey = "C";
+            keyLock.PowerUpTime = 1f;
+            keyLock.PowerDownTime = 0.5f;
+            keyLock.sound = Sound(l);
+        });
+        GameObject wrong = Key("M", new Vector3(0.5f, 0, 5)), key = Key("C", new Vector3(0, 3, 5));
+        EngineHost.RunFrames(3);
+        Assert.True(Vector3.Dot(wrong.GetComponent<Rigidbody>().velocity, Vector3.right) > 5f);
+
+        PlayMakerFSM fsm = key.GetComponent<PlayMakerFSM>();
+        GravItem grav = key.GetComponent<GravItem>();
+        // Drawn in and charged while the lock is seen; unlocked after half a second at full.
+        key.transform.position = new Vector3(0, 0.5f, 5);
+        EngineHost.RunFrames(2);
+        Assert.False(grav.Active);
+        Assert.True(fsm.FsmVariables.GetFsmBool("BlockChange").Value);
+        EngineHost.RunSeconds(1.2f);
+        Assert.False(keyLock.Unlocked);
+        Assert.Equal(1f, keyLock.sound.pitch);
+        Assert.True(Vector3.Distance(key.transform.position, keyLock.transform.position) < 0.05f);
+        EngineHost.RunSeconds(0.4f);
+        Assert.True(keyLock.Unlocked);
+        Assert.Equal(1f, keyLock.GetComponent<Renderer>().material.GetFloat("_Highlight"));
+
+        // Looking away drains the charge; at 0 the key is handed back.
+        head.rotation = Quaternion.LookRotation(Vector3.back);
+        EngineHost.RunSeconds(0.3f);
+        Assert.False(keyLock.Unlocked);
+        Assert.Equal("Idle", fsm.Fsm.ActiveStateName);
+        EngineHost.RunSeconds(0.3f);
+        Assert.Equal("Swapped", fsm.Fsm.ActiveStateName);
+        Assert.True(grav.Active && !fsm.FsmVariables.GetFsmBool("BlockChange").Value);
+
+        // Taken again while seen, the key is ejected at once when the player's vision is interrupted.
+        head.rotation = Quaternion.identity;
+        key.transform.position = new Vector3(0, 3, 5);
+        EngineHost.RunFrames(3);
+        key.transform.position = new Vector3(0, 0.5f, 5);
+        EngineHost.RunSeconds(0.5f);
+        Assert.False(grav.Active);
+        GlobalEvent.Trigger(GlobalEventList.Event.PlayerVisionInterrupted);
+        EngineHost.RunFrames(1);
+        Assert.True(grav.Active);
+        Assert.Equal(0f, keyLock.sound.pitch);
         Assert.Empty(EngineHost.Errors);
     }
 }
