@@ -9,7 +9,7 @@ public class AmplifyColorEffect : MonoBehaviour
 
 public class AmplifyMotionEffect : MonoBehaviour
 {
-    public float MotionScale = 3f;
+    public float MotionScale;
 }
 
 public class AmplifyMotionObject : MonoBehaviour

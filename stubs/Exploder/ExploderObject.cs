@@ -5,7 +5,7 @@ using UnityEngine;
 public class ExploderObject : MonoBehaviour
 {
     public const string Tag = "Exploder";
-    public float Radius = 10f;
+    public float Radius;
     readonly List<GameObject> pending = new List<GameObject>();
 
     public void Explode()

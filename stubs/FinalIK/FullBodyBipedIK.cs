@@ -45,6 +45,5 @@ namespace RootMotion.FinalIK
     public class IKConstraintBend
     {
         public Transform bendGoal;
-        public float weight;
     }
 }

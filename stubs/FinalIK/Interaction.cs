@@ -10,7 +10,7 @@ namespace RootMotion.FinalIK
     public class HandPoser : MonoBehaviour
     {
         public Transform poseRoot;
-        public float weight = 1f;
+        public float weight;
     }
 
     public class LookAtIK : MonoBehaviour

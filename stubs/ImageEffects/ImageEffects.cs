@@ -3,25 +3,25 @@ using UnityEngine;
 
 public class Bloom : MonoBehaviour
 {
-    public float bloomIntensity = 0.5f;
-    public float bloomThreshhold = 0.5f;
-    public float sepBlurSpread = 2.5f;
+    public float bloomIntensity;
+    public float bloomThreshhold;
+    public float sepBlurSpread;
 }
 
 public class Tonemapping : MonoBehaviour
 {
-    public float exposureAdjustment = 1.5f;
+    public float exposureAdjustment;
 }
 
 public class Vignetting : MonoBehaviour
 {
-    public float intensity = 0.036f;
-    public float chromaticAberration = 0.2f;
+    public float intensity;
+    public float chromaticAberration;
     public float blur;
-    public float blurSpread = 0.75f;
+    public float blurSpread;
 }
 
 public class BlurEffect : MonoBehaviour
 {
-    public float blurSpread = 0.6f;
+    public float blurSpread;
 }

@@ -3,24 +3,15 @@ using UnityEngine;
 
 public class OVRManager : MonoBehaviour
 {
-    public static OVRManager instance { get; private set; }
     public static OVRDisplay display { get; private set; }
 
     void Awake()
     {
-        if (instance != null && instance != this)
-        {
-            enabled = false;
-            Destroy(this);
-            return;
-        }
-        instance = this;
         if (display == null) display = new OVRDisplay();
     }
 
     internal static void Reset()
     {
-        instance = null;
         display = null;
     }
 }

@@ -13,14 +13,12 @@ namespace HutongGames.PlayMaker
 
     public class ActionCategoryAttribute : Attribute
     {
-        public ActionCategoryAttribute(ActionCategory category) { Category = category.ToString(); }
-        public string Category { get; }
+        public ActionCategoryAttribute(ActionCategory category) { }
     }
 
     public class TooltipAttribute : Attribute
     {
-        public TooltipAttribute(string text) { Text = text; }
-        public string Text { get; }
+        public TooltipAttribute(string text) { }
     }
 
     public class RequiredFieldAttribute : Attribute
@@ -29,45 +27,31 @@ namespace HutongGames.PlayMaker
 
     public class UIHintAttribute : Attribute
     {
-        public UIHintAttribute(UIHint hint) { Hint = hint; }
-        public UIHint Hint { get; }
+        public UIHintAttribute(UIHint hint) { }
     }
 
     public class CheckForComponentAttribute : Attribute
     {
-        public CheckForComponentAttribute(Type type) { Type = type; }
-        public Type Type { get; }
+        public CheckForComponentAttribute(Type type) { }
     }
 
     public class CompoundArrayAttribute : Attribute
     {
-        public CompoundArrayAttribute(string name, string firstArrayName, string secondArrayName)
-        {
-            Name = name;
-            FirstArrayName = firstArrayName;
-            SecondArrayName = secondArrayName;
-        }
-        public string Name { get; }
-        public string FirstArrayName { get; }
-        public string SecondArrayName { get; }
+        public CompoundArrayAttribute(string name, string firstArrayName, string secondArrayName) { }
     }
 
     public class HasFloatSliderAttribute : Attribute
     {
-        public HasFloatSliderAttribute(float minValue, float maxValue) { MinValue = minValue; MaxValue = maxValue; }
-        public float MinValue { get; }
-        public float MaxValue { get; }
+        public HasFloatSliderAttribute(float minValue, float maxValue) { }
     }
 
     public class TitleAttribute : Attribute
     {
-        public TitleAttribute(string text) { Text = text; }
-        public string Text { get; }
+        public TitleAttribute(string text) { }
     }
 
     public class ObjectTypeAttribute : Attribute
     {
-        public ObjectTypeAttribute(Type objectType) { ObjectType = objectType; }
-        public Type ObjectType { get; }
+        public ObjectTypeAttribute(Type objectType) { }
     }
 }

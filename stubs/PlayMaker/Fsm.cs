@@ -155,7 +155,7 @@ namespace HutongGames.PlayMaker
         void CheckFinished(FsmState state)
         {
             if (Array.TrueForAll(state.Actions, a => a.Finished))
-                Event(FsmEvent.Finished);
+                Event(FsmEvent.FINISHED);
         }
 
         void Run(Action<FsmStateAction> call)

@@ -82,8 +82,7 @@ namespace HutongGames.PlayMaker
 
         public FsmEvent(string name) { Name = name; }
         public string Name { get; set; }
-        public static FsmEvent Finished => GetFsmEvent("FINISHED");
-        public static FsmEvent FINISHED => Finished;
+        public static FsmEvent FINISHED => GetFsmEvent("FINISHED");
 
         public static FsmEvent GetFsmEvent(string name)
         {
@@ -125,16 +124,12 @@ namespace HutongGames.PlayMaker
         public FsmFloat FindFsmFloat(string name) => Find(FloatVariables, name);
         public FsmString FindFsmString(string name) => Find(StringVariables, name);
         public FsmVector3 FindFsmVector3(string name) => Find(Vector3Variables, name);
-        public FsmColor FindFsmColor(string name) => Find(ColorVariables, name);
-        public FsmGameObject FindFsmGameObject(string name) => Find(GameObjectVariables, name);
-        public FsmObject FindFsmObject(string name) => Find(ObjectVariables, name);
 
         public FsmBool GetFsmBool(string name) => Get(ref BoolVariables, name);
         public FsmInt GetFsmInt(string name) => Get(ref IntVariables, name);
         public FsmFloat GetFsmFloat(string name) => Get(ref FloatVariables, name);
         public FsmString GetFsmString(string name) => Get(ref StringVariables, name);
         public FsmVector3 GetFsmVector3(string name) => Get(ref Vector3Variables, name);
-        public FsmColor GetFsmColor(string name) => Get(ref ColorVariables, name);
         public FsmGameObject GetFsmGameObject(string name) => Get(ref GameObjectVariables, name);
         public FsmObject GetFsmObject(string name) => Get(ref ObjectVariables, name);
 
@@ -145,9 +140,9 @@ namespace HutongGames.PlayMaker
             FsmFloat => FindFsmFloat(v.Name),
             FsmString => FindFsmString(v.Name),
             FsmVector3 => FindFsmVector3(v.Name),
-            FsmColor => FindFsmColor(v.Name),
-            FsmGameObject => FindFsmGameObject(v.Name),
-            _ => FindFsmObject(v.Name),
+            FsmColor => Find(ColorVariables, v.Name),
+            FsmGameObject => Find(GameObjectVariables, v.Name),
+            _ => Find(ObjectVariables, v.Name),
         };
     }
 

@@ -13,7 +13,6 @@ public class SteamVR_Controller
 
     public class Device
     {
-        public uint index { get; private set; }
         // Host side: what the hardware reports now; the game sees it from the next query in a new frame.
         ulong livePressed, liveTouched;
         readonly Vector2[] liveAxis = new Vector2[5];
@@ -22,12 +21,6 @@ public class SteamVR_Controller
         int frame = -1;
         public int hapticPulses;
         public ushort lastHapticDuration;
-        public EVRButtonId lastHapticButton;
-
-        public Device(uint i)
-        {
-            index = i;
-        }
 
         public void SetState(ulong pressedMask, ulong touchedMask)
         {
@@ -70,7 +63,6 @@ public class SteamVR_Controller
         {
             hapticPulses++;
             lastHapticDuration = durationMicroSec;
-            lastHapticButton = buttonId;
         }
     }
 
@@ -78,7 +70,7 @@ public class SteamVR_Controller
 
     public static Device Input(int deviceIndex)
     {
-        return devices[deviceIndex] ?? (devices[deviceIndex] = new Device((uint)deviceIndex));
+        return devices[deviceIndex] ?? (devices[deviceIndex] = new Device());
     }
 
     internal static void Reset()

@@ -10,7 +10,6 @@ namespace UnityEngine
         [NonSerialized] Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
         public bool stabilizeFeet { get; set; }
         // Host side: the root motion of the last frame (the engine takes it from the playing clips).
         public Vector3 deltaPosition { get; set; }
@@ -22,7 +21,5 @@ namespace UnityEngine
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
     }
 }

@@ -7,10 +7,8 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static int loadedLevel { get { return EngineHost.loadedLevel; } }
         public static string loadedLevelName { get { return EngineHost.loadedLevel < 0 ? "" : EngineHost.levels[EngineHost.loadedLevel].Key; } }
-        public static int levelCount { get { return EngineHost.levels.Count; } }
 
         public static void LoadLevel(int index) { EngineHost.RequestLoad(index, false); }
-        public static void LoadLevel(string name) { EngineHost.RequestLoad(EngineHost.LevelIndex(name), false); }
         public static AsyncOperation LoadLevelAsync(int index) { return EngineHost.RequestLoad(index, true); }
         public static AsyncOperation LoadLevelAsync(string name) { return EngineHost.RequestLoad(EngineHost.LevelIndex(name), true); }
 

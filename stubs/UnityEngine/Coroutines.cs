@@ -18,12 +18,10 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal string method;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal double resumeAt;
-        internal int frame, tick;
+        internal int tick;
         internal bool done;
         internal Coroutine waiter;
     }
@@ -33,6 +31,5 @@ namespace UnityEngine
         internal bool finished;
         internal int level;
         public bool isDone { get { return finished; } }
-        public float progress { get { return finished ? 1f : 0f; } }
     }
 }

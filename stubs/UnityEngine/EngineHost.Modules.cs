@@ -12,7 +12,7 @@ namespace UnityEngine
             float dt = Time.deltaTime;
             int tick = ++moduleTick;
             foreach (AudioSource s in Object.FindObjectsOfType<AudioSource>()) if (s.enabled) s.Tick(dt, tick);
-            foreach (ParticleSystem p in Object.FindObjectsOfType<ParticleSystem>()) p.Tick(dt, tick);
+            foreach (ParticleSystem p in Object.FindObjectsOfType<ParticleSystem>()) p.Tick(dt);
             foreach (MovieTexture m in MovieTexture.playing.ToArray()) m.Tick(dt);
         }
 

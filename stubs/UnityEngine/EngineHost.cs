@@ -8,19 +8,10 @@ namespace UnityEngine
 {
     public static partial class EngineHost
     {
-        sealed class Invocation
-        {
-            internal MonoBehaviour mb;
-            internal string method;
-            internal double at;
-            internal int tick;
-        }
-
         static readonly List<GameObject> scene = new List<GameObject>();
         static readonly List<GameObject> pending = new List<GameObject>();
         static readonly HashSet<GameObject> pendingSet = new HashSet<GameObject>();
         static readonly List<Coroutine> routines = new List<Coroutine>();
-        static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly List<KeyValuePair<Object, double>> doomed = new List<KeyValuePair<Object, double>>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static readonly List<KeyValuePair<string, Action>> levels = new List<KeyValuePair<string, Action>>();
@@ -52,8 +43,7 @@ namespace UnityEngine
             pending.Clear();
             pendingSet.Clear();
             routines.Clear();
-            invokes.Clear();
-            doomed.Clear();
+                doomed.Clear();
             levels.Clear();
             Errors.Clear();
             suspend = 0;
@@ -179,7 +169,6 @@ namespace UnityEngine
             if (mb.dying) return;
             mb.dying = true;
             StopRoutines(mb, c => true);
-            invokes.RemoveAll(i => i.mb == mb);
             if (mb.onState) { mb.onState = false; Send(mb, "OnDisable"); }
             if (mb.awoken) Send(mb, "OnDestroy");
         }
@@ -213,7 +202,7 @@ namespace UnityEngine
 
         internal static void Send(MonoBehaviour mb, string name, object arg = null)
         {
-            if (Call(mb, name, arg, false) is IEnumerator e && name != "Awake" && name != "OnDestroy" && name != "OnDisable") StartRoutine(mb, e, name);
+            if (Call(mb, name, arg, false) is IEnumerator e && name != "Awake" && name != "OnDestroy" && name != "OnDisable") StartRoutine(mb, e);
         }
 
         static void Report(Exception e)
@@ -222,15 +211,15 @@ namespace UnityEngine
             Debug.LogError(e.ToString());
         }
 
-        // ---- coroutines and invokes ----
-        internal static Coroutine StartRoutine(MonoBehaviour mb, IEnumerator e, string method)
+        // ---- coroutines ----
+        internal static Coroutine StartRoutine(MonoBehaviour mb, IEnumerator e)
         {
             if (mb.destroyed || mb.dying || !Live(mb.owner) || !mb.owner.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine { owner = mb, root = e, method = method };
+            Coroutine c = new Coroutine { owner = mb };
             c.stack.Push(e);
             routines.Add(c);
             Step(c);
@@ -293,26 +282,6 @@ namespace UnityEngine
                 if (ready) Step(c);
             }
             routines.RemoveAll(c => c.done);
-        }
-
-        internal static void AddInvoke(MonoBehaviour mb, string method, float time)
-        {
-            invokes.Add(new Invocation { mb = mb, method = method, at = Time.now + time, tick = ++tick });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour mb, string method)
-        {
-            invokes.RemoveAll(i => i.mb == mb && (method == null || i.method == method));
-        }
-
-        static void RunInvokes()
-        {
-            foreach (Invocation i in invokes.ToArray())
-            {
-                if (i.mb.destroyed || i.mb.dying) { invokes.Remove(i); continue; }
-                if (i.tick >= updateTick || Time.now < i.at - Eps || !invokes.Remove(i)) continue;
-                if (Alive(i.mb)) Call(i.mb, i.method, null, true);
-            }
         }
 
         // ---- destruction ----
@@ -418,7 +387,6 @@ namespace UnityEngine
                 updateTick = ++tick;
                 foreach (MonoBehaviour mb in Behaviours())
                     if (Running(mb)) { StartIfNeeded(mb); if (Running(mb)) Call(mb, "Update", null, false); }
-                RunInvokes();
                 RunRoutines(Phase.Update);
                 ModulesUpdate();
                 // Objects made during Update start before the frame ends (documented), so before LateUpdate and rendering.

@@ -23,7 +23,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return tr; } }
-        public GameObject gameObject { get { return this; } }
         public string tag { get { return tagName; } set { tagName = value; } }
         public int layer { get; set; }
         public bool CompareTag(string t) { return tagName == t; }
@@ -64,18 +63,12 @@ namespace UnityEngine
             foreach (Component c in components) if (c is T r) return r;
             return default(T);
         }
-        public Component GetComponent(Type t)
-        {
-            foreach (Component c in components) if (t.IsInstanceOfType(c)) return c;
-            return null;
-        }
         public T[] GetComponents<T>()
         {
             List<T> l = new List<T>();
             foreach (Component c in components) if (c is T r) l.Add(r);
             return l.ToArray();
         }
-        public Component[] GetComponents(Type t) { return Collect(t, false, false, false).ToArray(); }
 
         List<Component> Collect(Type t, bool down, bool up, bool includeInactive, bool first = false)
         {
@@ -104,12 +97,8 @@ namespace UnityEngine
         static T First<T>(List<Component> l) { return l.Count > 0 ? (T)(object)l[0] : default(T); }
 
         public T GetComponentInChildren<T>(bool includeInactive = false) { return First<T>(Collect(typeof(T), true, false, includeInactive, true)); }
-        public Component GetComponentInChildren(Type t, bool includeInactive = false) { return First<Component>(Collect(t, true, false, includeInactive, true)); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Cast<T>(Collect(typeof(T), true, false, includeInactive)); }
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) { return Collect(t, true, false, includeInactive).ToArray(); }
         public T GetComponentInParent<T>() { return First<T>(Collect(typeof(T), false, true, false, true)); }
-        public Component GetComponentInParent(Type t) { return First<Component>(Collect(t, false, true, false, true)); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return Cast<T>(Collect(typeof(T), false, true, includeInactive)); }
 
         public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
@@ -119,17 +108,11 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && !mb.destroyed && EngineHost.Has(mb, method))
                 {
                     got = true;
-                    if (EngineHost.Call(mb, method, value, false) is IEnumerator e) EngineHost.StartRoutine(mb, e, method);
+                    if (EngineHost.Call(mb, method, value, false) is IEnumerator e) EngineHost.StartRoutine(mb, e);
                 }
             if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
         }
         public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            List<GameObject> gos = new List<GameObject> { this };
-            tr.Descendants(gos);
-            foreach (GameObject go in gos) go.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
-        }
 
         public static GameObject Find(string name)
         {
@@ -148,12 +131,6 @@ namespace UnityEngine
             }
             foreach (GameObject go in EngineHost.Scene()) if (go.name == name && go.activeInHierarchy) return go;
             return null;
-        }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
         }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {

@@ -18,8 +18,8 @@ namespace UnityEngine
     public static class Input
     {
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static readonly HashSet<string> held = new HashSet<string>(), pressed = new HashSet<string>(), released = new HashSet<string>();
-        static HashSet<string> down = new HashSet<string>(), up = new HashSet<string>();
+        static readonly HashSet<string> held = new HashSet<string>(), pressed = new HashSet<string>();
+        static HashSet<string> down = new HashSet<string>();
 
         // Host side. Buttons are kept as "b:name", keys as "k:name" (engine key names, e.g. "space", "a", "up").
         public static void SetAxis(string name, float value) { axes[name] = value; }
@@ -29,19 +29,17 @@ namespace UnityEngine
         public static void ReleaseKey(KeyCode key) { Release("k:" + KeyName(key)); }
 
         static void Press(string id) { if (held.Add(id)) pressed.Add(id); }
-        static void Release(string id) { if (held.Remove(id)) released.Add(id); }
+        static void Release(string id) { held.Remove(id); }
 
         internal static void NextFrame()
         {
             down = new HashSet<string>(pressed);
-            up = new HashSet<string>(released);
             pressed.Clear();
-            released.Clear();
         }
 
         internal static void Reset()
         {
-            axes.Clear(); held.Clear(); pressed.Clear(); released.Clear(); down.Clear(); up.Clear();
+            axes.Clear(); held.Clear(); pressed.Clear(); down.Clear();
         }
 
         static string KeyName(KeyCode k)
@@ -60,14 +58,7 @@ namespace UnityEngine
         public static float GetAxisRaw(string name) => GetAxis(name);
         public static bool GetButton(string name) => held.Contains("b:" + name);
         public static bool GetButtonDown(string name) => down.Contains("b:" + name);
-        public static bool GetButtonUp(string name) => up.Contains("b:" + name);
-        public static bool GetKey(string name) => held.Contains("k:" + name);
         public static bool GetKeyDown(string name) => down.Contains("k:" + name);
-        public static bool GetKeyUp(string name) => up.Contains("k:" + name);
-        public static bool GetKey(KeyCode key) => GetKey(KeyName(key));
         public static bool GetKeyDown(KeyCode key) => GetKeyDown(KeyName(key));
-        public static bool GetKeyUp(KeyCode key) => GetKeyUp(KeyName(key));
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
     }
 }

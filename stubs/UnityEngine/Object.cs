@@ -34,10 +34,6 @@ namespace UnityEngine
         {
             if (obj != null) EngineHost.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj != null) obj.DestroyNow();
-        }
 
         public static void DontDestroyOnLoad(Object obj)
         {
@@ -57,13 +53,8 @@ namespace UnityEngine
             foreach (Object o in EngineHost.FindLive(typeof(T))) r.Add((T)o);
             return r.ToArray();
         }
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return new List<Object>(EngineHost.FindLive(type)).ToArray();
-        }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
-        public static Object Instantiate(Object original) { return Clone(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             return Clone(original, position, rotation);

@@ -167,23 +167,18 @@ namespace UnityEngine
     {
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public Collider thisCollider { get; internal set; }
-        public Collider otherCollider { get; internal set; }
     }
 
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody { get; internal set; }
         public Vector3 relativeVelocity { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
-        public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider.transform; } }
     }
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+        public const int DefaultRaycastLayers = -5, AllLayers = -1;
         static readonly Vector3 defaultGravity = new Vector3(0f, -9.81f, 0f);
         public static Vector3 gravity { get; set; } = defaultGravity;
 
@@ -268,9 +263,9 @@ namespace UnityEngine
                 Rigidbody rs = self.attachedRigidbody, ro = other.attachedRigidbody;
                 arg = new Collision
                 {
-                    collider = other, rigidbody = ro,
+                    collider = other,
                     relativeVelocity = (rs != null ? rs.velocity : Vector3.zero) - (ro != null ? ro.velocity : Vector3.zero),
-                    contacts = new[] { new ContactPoint { point = (lo + hi) * 0.5f, normal = n, thisCollider = self, otherCollider = other } }
+                    contacts = new[] { new ContactPoint { point = (lo + hi) * 0.5f, normal = n } }
                 };
             }
             GameObject g = self.gameObject;
@@ -295,7 +290,7 @@ namespace UnityEngine
             foreach (Collider c in Colliders(mask))
             {
                 Bounds b = c.bounds;
-                RaycastHit h = new RaycastHit { collider = c, rigidbody = c.attachedRigidbody };
+                RaycastHit h = new RaycastHit { collider = c };
                 if (b.SqrDistance(origin) <= radius * radius)
                 {
                     if (!startHits) continue;

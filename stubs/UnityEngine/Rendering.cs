@@ -8,7 +8,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Renderer : Component
     {
@@ -33,11 +32,6 @@ namespace UnityEngine
             get { if (mats.Length == 0) mats = new Material[1]; return Own(0); }
             set { sharedMaterial = value; }
         }
-        public Material[] materials
-        {
-            get { for (int i = 0; i < mats.Length; i++) Own(i); return sharedMaterials; }
-            set { sharedMaterials = value; }
-        }
 
         Material Own(int i)
         {
@@ -56,18 +50,14 @@ namespace UnityEngine
         List<object> values = new List<object>();
 
         Material() { }
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
             keys = new List<string>(source.keys);
             values = new List<object>(source.values);
         }
 
-        public Shader shader { get; set; }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return Get("_MainTex") as Texture; } set { Set("_MainTex", value); } }
 
         void Set(string n, object v)
         {
@@ -77,7 +67,6 @@ namespace UnityEngine
         object Get(string n) { int i = keys.IndexOf(n); return i < 0 ? null : values[i]; }
 
         // Without shader sources, a property exists once it has been set.
-        public bool HasProperty(string n) { return keys.Contains(n); }
         public void SetFloat(string n, float v) { Set(n, v); }
         public float GetFloat(string n) { return Get(n) is float f ? f : 0f; }
         public void SetColor(string n, Color v) { Set(n, v); }
@@ -111,10 +100,7 @@ namespace UnityEngine
         Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; px = new Color[width * height]; }
 
-        public Color GetPixel(int x, int y) { return px[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) px[y * width + x] = c; }
-        public Color[] GetPixels() { return (Color[])px.Clone(); }
-        public void SetPixels(Color[] colors) { Array.Copy(colors, px, Math.Min(colors.Length, px.Length)); }
         public Color32[] GetPixels32() { return px.Select(c => (Color32)c).ToArray(); }
 
         // Copies a block of RenderTexture.active into this texture (nothing when no render target is active).
@@ -136,10 +122,9 @@ namespace UnityEngine
         [NonSerialized] Color[] px;
 
         RenderTexture() { }
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 
         public static RenderTexture active { get; set; }
-        public int depth { get; set; }
 
         Color[] Px { get { return px != null && px.Length == width * height ? px : px = new Color[width * height]; } }
 
@@ -173,7 +158,6 @@ namespace UnityEngine
     {
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
     }
 
     public sealed class Camera : Behaviour
@@ -188,7 +172,6 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0.02f);
         public float depth { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
@@ -201,14 +184,12 @@ namespace UnityEngine
         {
             return Object.FindObjectsOfType<Camera>().Where(c => c.enabled).OrderBy(c => c.depth).ToList();
         }
-        public static Camera main { get { return Live().FirstOrDefault(c => c.CompareTag("MainCamera")); } }
-        public static Camera[] allCameras { get { return Live().ToArray(); } }
 
         // As documented: copies the settings, the transform's pose and the layer of the other camera.
         public void CopyFrom(Camera other)
         {
             fieldOfView = other.fieldOfView; nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane;
-            cullingMask = other.cullingMask; clearFlags = other.clearFlags; backgroundColor = other.backgroundColor;
+            cullingMask = other.cullingMask; backgroundColor = other.backgroundColor;
             depth = other.depth; depthTextureMode = other.depthTextureMode; targetTexture = other.targetTexture;
             aspectSet = other.aspectSet;
             transform.position = other.transform.position;
@@ -278,13 +259,11 @@ namespace UnityEngine
         public struct Particle
         {
             public Vector3 position, velocity;
-            public float size, lifetime, startLifetime;
+            public float size, lifetime;
             public Color32 color;
         }
 
         [NonSerialized] List<Particle> alive = new List<Particle>();
-        [NonSerialized] bool playing;
-        [NonSerialized] int lastTick = -1;
 
         public Color startColor { get; set; } = Color.white;
         public float startSize { get; set; } = 1f;
@@ -292,12 +271,8 @@ namespace UnityEngine
         public float startSpeed { get; set; } = 5f;
         public int maxParticles { get; set; } = 1000;
         public bool enableEmission { get; set; } = true;
-        public bool playOnAwake { get; set; } = true;
-        public bool isPlaying { get { return playing; } }
         public int particleCount { get { return alive.Count; } }
 
-        public void Play() { playing = true; }
-        public void Stop() { playing = false; }
         public void Clear() { alive.Clear(); }
 
         // Emit(count) uses the start values from the system's position in random directions; particles are not emitted
@@ -309,7 +284,7 @@ namespace UnityEngine
         public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color32 color)
         {
             if (alive.Count < maxParticles)
-                alive.Add(new Particle { position = position, velocity = velocity, size = size, lifetime = lifetime, startLifetime = lifetime, color = color });
+                alive.Add(new Particle { position = position, velocity = velocity, size = size, lifetime = lifetime, color = color });
         }
         public int GetParticles(Particle[] particles)
         {
@@ -318,10 +293,8 @@ namespace UnityEngine
             return n;
         }
 
-        internal void Tick(float dt, int tick)
+        internal void Tick(float dt)
         {
-            if (lastTick != tick - 1 && playOnAwake) playing = true;
-            lastTick = tick;
             for (int i = alive.Count - 1; i >= 0; i--)
             {
                 Particle p = alive[i];

@@ -11,15 +11,7 @@ namespace UnityEngine
 
         static T Get<T>(string key, T def) { object v; return prefs.TryGetValue(key, out v) && v is T t ? t : def; }
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
-        public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static void SetInt(string key, int value) { prefs[key] = value; }
-        public static void SetFloat(string key, float value) { prefs[key] = value; }
-        public static void SetString(string key, string value) { prefs[key] = value; }
-        public static bool HasKey(string key) => prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { prefs.Remove(key); }
-        public static void DeleteAll() { prefs.Clear(); }
-        public static void Save() { }
         internal static void Reset() { prefs.Clear(); }
     }
 
@@ -45,18 +37,14 @@ namespace UnityEngine
 
     public static class RenderSettings
     {
-        public static bool fog { get; set; }
         public static Color fogColor { get; set; }
-        public static float fogDensity { get; set; }
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; }
         public static Color ambientLight { get; set; }
 
         internal static void Reset()
         {
-            fog = false;
             fogColor = new Color(0.5f, 0.5f, 0.5f);
-            fogDensity = 0.01f;
             fogStartDistance = 0f;
             fogEndDistance = 300f;
             ambientLight = new Color(0.2f, 0.2f, 0.2f);
@@ -69,13 +57,11 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
 
         public static bool lockCursor { get; set; }
 
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 
-        internal static void Reset() { lockCursor = false; SetResolution(1920, 1080, true); }
+        internal static void Reset() { lockCursor = false; width = 1920; height = 1080; }
     }
 
     public static class Cursor
@@ -103,20 +89,11 @@ namespace UnityEngine
         public static void DefineLayer(int layer, string name) { layers[layer] = name; }
 
         public static int NameToLayer(string name) => Array.IndexOf(layers, name);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layers[layer] ?? "" : "";
-
-        public static int GetMask(params string[] names)
-        {
-            int m = 0;
-            foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     public static class Debug
     {
         public static Action<string> LogHook;
-        public static int BreakCount { get; private set; }
 
         static void Write(string kind, object message)
         {
@@ -128,7 +105,5 @@ namespace UnityEngine
         public static void Log(object message) { Write("", message); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
-        public static void Break() { BreakCount++; }
     }
 }

@@ -23,15 +23,12 @@ namespace UnityEngine.VR
             loadedDevice = VRDeviceType.None;
             renderScale = 1f;
             showDeviceView = true;
-            VRDevice.model = "";
         }
     }
 
     public static class VRDevice
     {
         public static bool isPresent { get { return VRSettings.loadedDevice != VRDeviceType.None; } }
-        // Host side: the headset's model name.
-        public static string model { get; set; } = "";
     }
 
     public static class InputTracking
@@ -59,11 +56,6 @@ namespace UnityEngine.VR
         public static Vector3 GetLocalPosition(VRNode node)
         {
             return Quaternion.Inverse(originRot) * ((positions.TryGetValue(node, out Vector3 p) ? p : Vector3.zero) - originPos);
-        }
-
-        public static Quaternion GetLocalRotation(VRNode node)
-        {
-            return Quaternion.Inverse(originRot) * (rotations.TryGetValue(node, out Quaternion q) ? q : Quaternion.identity);
         }
 
         internal static void Reset()

@@ -3,5 +3,5 @@ using UnityEngine;
 
 public class SphereVolume : MonoBehaviour
 {
-    public Color volumeColor = Color.white;
+    public Color volumeColor;
 }
