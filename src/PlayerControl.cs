@@ -54,8 +54,7 @@ public class PlayerControl : MonoBehaviour {
     // Use this for initialization
     IEnumerator Start()
 	{
-		// The rotation is reset to identity so the rig is built unrotated; the saved value is not
-		// restored here.
+		// The rotation is reset to identity so the rig is built unrotated, then restored.
 		Quaternion rotation = transform.rotation;
 		transform.rotation = Quaternion.identity;
         cameraHolder = transform.Find("CameraHolder");
@@ -108,6 +107,7 @@ public class PlayerControl : MonoBehaviour {
         gobj.transform.parent = cameraHolder;
         // Uses the prefab's world position as its offset inside the holder.
         gobj.transform.localPosition = gobj.transform.position;
+        transform.rotation = rotation;
 
         // Runs after the cameras exist, since the effects need them.
         GetComponentInChildren<CameraEffects>().Init();

@@ -63,6 +63,8 @@ public class DeviceAndTransformTests : World, IDisposable
             c = Make<TransformUpdate>("C", V(0, 0, 0));
             c.PositionInit = TransformUpdate.InitType.Add; c.PositionInitMagnitude = Vector3.one;
             c.PositionUpdate = Mode.RandomInSphere; c.PositionMagnitude = Vector3.one;
+            c.ScaleInit = TransformUpdate.InitType.Mul; c.ScaleInitMagnitude = Vector3.one * 0.5f;
+            c.ScaleUpdate = Mode.RandomOnSphere; c.ScaleMagnitude = Vector3.one * 0.1f;
         });
         Run(50);
         Near(V(2, 2, 3), a.transform.localPosition);
@@ -73,6 +75,9 @@ public class DeviceAndTransformTests : World, IDisposable
         Vector3 cb = c.BasePos, pos = c.transform.localPosition;
         Assert.True(Mathf.Min(cb.x, cb.y, cb.z) > 0 && Mathf.Max(cb.x, cb.y, cb.z) <= 1, cb.ToString());
         Assert.True((pos - cb).magnitude <= 1.0001f && pos != cb);
+        Vector3 cs = c.BaseScale;
+        Assert.True(Mathf.Min(cs.x, cs.y, cs.z) > 0 && Mathf.Max(cs.x, cs.y, cs.z) <= 0.5f, cs.ToString());
+        Assert.Equal(0.1f, (c.transform.localScale - cs).magnitude, 4);
         a.SetPosition(V(10, 0, 0));
         a.SetRotation(Yaw(90));
         a.SetScale(Vector3.one * 2);

@@ -55,7 +55,8 @@ public class FieldAndEffectTests : World, IDisposable
         Assert.True(light.color == Color.blue && light.intensity == 2 && f.ActiveColor == Color.blue);
         f.Disappear();
         RunS(1.1f);
-        Assert.True(f != null && light.intensity == 0);
+        // Slowed by drag after each scale-up, it is still held near MinMagnitude.
+        Assert.True(f != null && light.intensity == 0 && f.GetComponent<Rigidbody>().velocity.magnitude > 0.45f);
         Assert.InRange(f.GetComponent<AudioSource>().volume, 0.6f, 0.8f);
         RunS(6f);
         Assert.True(f == null);

@@ -41,7 +41,7 @@ public class PlayMakerJobsTests : World
         var acts = exps.Select((x, i) => new EvaluateExpression { expression = x, storeResult = v.GetFsmBool("r" + i) }).ToArray();
         acts[6].onTrue = E("YES");
         p.Fsm.AddState("Eval", acts).AddTransition("YES", "Yes");
-        p.Fsm.AddState("Yes");
+        p.Fsm.AddState("Yes").AddTransition("BACK", "Eval");
         bool[] R() => acts.Select(x => x.storeResult.Value).ToArray();
 
         Run(1);
@@ -59,6 +59,8 @@ public class PlayMakerJobsTests : World
         Assert.True(acts[5].storeResult.Value); // "@" keeps the previous result
         Assert.True(acts[6].storeResult.Value);
         Assert.Equal("Yes", Active(p));
+        p.SendEvent("BACK"); // onTrue is sent on entry too
+        Assert.Equal("Yes", Active(p));
 
         var check = acts[0];
         Assert.Null(check.ErrorCheck());
@@ -75,16 +77,17 @@ public class PlayMakerJobsTests : World
         Time.fixedDeltaTime = 0.25f;
         var p = Fsm(Go("smooth"));
         FsmBool input = p.FsmVariables.GetFsmBool("in"), output = p.FsmVariables.GetFsmBool("out");
-        p.Fsm.AddState("Off", new SmoothBool { InputBool = input, OutputBool = output, DelayBeforeOn = 1f, DelayBeforeOff = 1f, OnTrue = E("ON") })
-            .AddTransition("ON", "On");
+        p.Fsm.AddState("Off", new SmoothBool { InputBool = input, OutputBool = output, DelayBeforeOn = 1f, DelayBeforeOff = 1f, OnTrue = E("ON"), OnFalse = E("OFF") })
+            .AddTransition("ON", "On").AddTransition("OFF", "Wrong");
+        p.Fsm.AddState("Wrong");
         p.Fsm.AddState("On", new SmoothBool { InputBool = input, OutputBool = output, DelayBeforeOn = 1f, DelayBeforeOff = 0.5f, OnFalse = E("OFF") })
             .AddTransition("OFF", "Off");
 
         Run(1);
         input.Value = true;
-        Run(3);
-        input.Value = false; // a blip shorter than the delay stops the timer
-        Run(1);
+        Run(2);
+        input.Value = false; // a blip shorter than the delay stops the timer (no OFF)
+        Run(2);
         input.Value = true;
         Run(3);
         Assert.False(output.Value);
@@ -162,6 +165,8 @@ public class PlayMakerJobsTests : World
         decoy.FsmVariables.GetFsmBool("door").Value = false;
         other.FsmVariables.GetFsmBool("door").Value = false;
         other.FsmVariables.GetFsmBool("lamp").Value = true;
+        var solo = Fsm(Go("solo"), "Solo");
+        solo.FsmVariables.GetFsmBool("lamp").Value = true;
         var p = Fsm(Go("switches"));
         p.FsmVariables.GetFsmBool("door").Value = true;
         p.FsmVariables.GetFsmBool("lamp").Value = false;
@@ -174,8 +179,8 @@ public class PlayMakerJobsTests : World
         {
             devices = new[] { InputController.DisplayDeviceType.Screen, InputController.DisplayDeviceType.Vive },
             events = new[] { E("SCREEN"), E("VIVE") },
-        }).AddTransition("SCREEN", "Wrong").AddTransition("VIVE", "Copy");
-        p.Fsm.AddState("Copy", new CopyFsmVariables { targetFsmOwner = On(target), fsmName = "Target" }).AddTransition("FINISHED", "End");
+        }, new SetDeathData { DeathMessage = "early" }).AddTransition("SCREEN", "Wrong").AddTransition("VIVE", "Copy");
+        p.Fsm.AddState("Copy", new CopyFsmVariables { targetFsmOwner = On(target), fsmName = "Target" }, new CopyFsmVariables { targetFsmOwner = On(solo.gameObject) }).AddTransition("FINISHED", "End");
         p.Fsm.AddState("Wrong");
         p.Fsm.AddState("End");
 
@@ -186,6 +191,9 @@ public class PlayMakerJobsTests : World
         Assert.False(other.FsmVariables.FindFsmBool("lamp").Value);
         Assert.Null(other.FsmVariables.FindFsmBool("extra"));
         Assert.False(decoy.FsmVariables.FindFsmBool("door").Value);
+        Assert.False(solo.FsmVariables.FindFsmBool("lamp").Value); // no name: the first FSM
+        // a transition made in OnEnter skips the state's later actions
+        Assert.Null(PlayMakerGlobals.Instance.Variables.FindFsmString("DeathMessage"));
         NoErrors();
     }
 

@@ -329,6 +329,9 @@ public class PlayerJobsTests : World
         Assert.True(voice.isPlaying && voice.clip == line);
         voice.gameObject.SendMessage("AudioStop");
         Assert.False(voice.isPlaying);
+        GameObject.Find("Floor").tag = "Untagged";
+        EngineHost.RunFrames(1);
+        Assert.False(p.mov.Grounded);
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -364,6 +367,11 @@ public class PlayerJobsTests : World
         MusicComposer.FadeTrack(c, 0.1f, false, false);
         EngineHost.RunFrames(8);
         Assert.Equal(0.4f, n[0].volume, 3);
+        MusicComposer.FadeTrack(d, 0.1f, false, false);
+        EngineHost.RunFrames(8);
+        MusicComposer.FadeTrack(d, 0.1f, true, true);
+        EngineHost.RunFrames(8);
+        Assert.True(n[1].volume == 0 && n[1].time < 0.2f && n[0].time > 0.5f);
         MusicComposer.GlitchMusic();
         EngineHost.RunFrames(3);
         Assert.Equal(new[] { n[0] }, m.GetComponents<AudioSource>());

@@ -110,6 +110,11 @@ public class SetPieceTests : World
         Assert.Equal(11, init.GetComponentsInChildren<LineControl>().Length);
         Object.Destroy(block);
 
+        // Pulses run along their 8-unit line in 8 s: 0.02 a frame.
+        var was = Object.FindObjectsOfType<AudioSource>().ToDictionary(a => a, a => a.transform.position);
+        EngineHost.RunFrames(1);
+        Assert.Contains(was, kv => kv.Key != null && Mathf.Abs(Vector3.Distance(kv.Key.transform.position, kv.Value) - 0.02f) < 1e-4f);
+
         // Pulses sound only near the head while they run along the lines; the lines settle and drop their physics.
         int near = 0, far = 0;
         for (int i = 0; i < 100; i++)
@@ -186,7 +191,7 @@ public class SetPieceTests : World
         Assert.All(rocks, r => Assert.True(!r.GetComponent<Rigidbody>().isKinematic
             && r.GetComponent<Rigidbody>().mass * Vector3.one == r.transform.localScale));
 
-        // Clumping pulls toward the target; the nearest asteroid looked at burns, then explodes.
+        // Clumping pulls toward the target (those out of view respawn silently); the nearest asteroid looked at burns, then explodes.
         BlowingAsteroid hot = rocks.OrderBy(r => r.transform.position.magnitude).First();
         Vector3 start = hot.transform.position;
         ctl.ClumpingTarget.position = start * 1.5f;
@@ -196,6 +201,7 @@ public class SetPieceTests : World
         Assert.InRange(hot.GetComponent<Renderer>().material.GetFloat("_Burn"), 0.4f, 0.6f);
         Assert.True(hot.GetComponentsInChildren<AudioSource>()[0].isPlaying);
         Assert.All(ctl.GetComponentsInChildren<Rigidbody>(), r => Assert.True(r.isKinematic || r.drag > 0f));
+        Assert.All(rocks.Where(r => r != null), r => Assert.True(Vector3.Dot(r.GetComponent<Rigidbody>().velocity, ctl.ClumpingTarget.position - r.transform.position) > 0f));
         int frames = 0;
         while (hot != null && frames++ < 100) EngineHost.RunFrames(1);
         Assert.Equal(1, exploded);
@@ -291,7 +297,7 @@ public class SetPieceTests : World
         Assert.All(locks, l => Assert.Equal(new[] { "Y" }, l.AllowedKeys));
         Assert.Equal("C", keys.ActiveKey);
 
-        // Holding the enemy's colour takes it off the enemy's keys and makes it dodge to a point near the player.
+        // Holding the enemy's colour takes it off the enemy's keys and makes it dodge to a point near the player and head there.
         enemy.Trigger();
         Hold(item);
         EngineHost.RunFrames(1);
@@ -299,7 +305,9 @@ public class SetPieceTests : World
         Vector3 o = enemy.PlayerOffset - new Vector3(0, 1, 0);
         Assert.InRange(new Vector2(o.x, o.z).magnitude, 0f, 8f);
         Assert.InRange(o.y, -0.5f, 0.5f);
+        Vector3 from = enemy.transform.position;
         EngineHost.RunSeconds(1f);
+        Assert.True(Vector3.Dot(enemy.GetComponent<Rigidbody>().velocity, enemy.PlayerOffset - from) > 0f);
         Rigidbody fireball = GameObject.Find("Fireball(Clone)").GetComponent<Rigidbody>();
         Assert.True(Vector3.Dot(fireball.velocity, -fireball.position) > 0f);
 

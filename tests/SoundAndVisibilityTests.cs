@@ -14,7 +14,7 @@ public class SoundAndVisibilityTests : World
     static Fsm Machine(GameObject go) => go.AddComponent<PlayMakerFSM>().Fsm;
     static void Frames(int n) { EngineHost.RunFrames(n); Assert.Empty(EngineHost.Errors); }
 
-    static void Observer() => new GameObject("Observer") { tag = "Observer" }.AddComponent<Camera>();
+    static Camera Observer() => new GameObject("Observer") { tag = "Observer" }.AddComponent<Camera>();
 
     static VisibilityDetector Detector(string name, Vector3 at, int skip = 0, Transform parent = null)
     {
@@ -73,7 +73,8 @@ public class SoundAndVisibilityTests : World
                 .AddTransition("FINISHED", "Wait");
             fsm.AddState("Wait", new AudioTimeEvent { time = 1.5f, finishedEvent = E("TIME") })
                 .AddTransition("TIME", "Done");
-            fsm.AddState("Done");
+            fsm.AddState("Done", new PlaySoundEX { clip = Clip("long", 1f), finishTime = 0.2f }).AddTransition("FINISHED", "End");
+            fsm.AddState("End");
         });
         Frames(5);
         AudioSource added = speaker.GetComponents<AudioSource>()[1];
@@ -86,20 +87,24 @@ public class SoundAndVisibilityTests : World
         Assert.Equal(1f, track.volume);
         Frames(32);
         Assert.True(Mathf.Approximately(track.volume, 0.2f) && Mathf.Approximately(track.pitch, 2f) && fsm.ActiveStateName == "Wait");
-        Frames(15);
-        Assert.Equal("Done", fsm.ActiveStateName);
+        int wait = 0, done = 0;
+        for (; wait + done < 60 && fsm.ActiveStateName != "End"; Frames(1)) if (fsm.ActiveStateName == "Done") done++; else wait++;
+        Assert.InRange(wait, 11, 13);
+        Assert.InRange(done, 10, 12); // the 1 s clip ends its state once past finishTime
     }
 
     [Fact]
     public void DetectorsFollowTheObserverCamera()
     {
-        VisibilityDetector box = null, cone = null;
+        VisibilityDetector box = null, cone = null, masked = null;
         VisibilityDetector[] skips = null;
         Fsm fsm = null;
         Scene(() =>
         {
-            Observer();
+            Observer().cullingMask = ~256;
+            new GameObject("Other").AddComponent<Camera>().transform.rotation = Quaternion.Euler(0f, 180f, 0f);
             box = Detector("Box", new Vector3(0f, 0f, 5f));
+            (masked = Detector("Masked", new Vector3(0f, 0f, 5f))).gameObject.layer = 8;
             cone = Detector("Cone", new Vector3(0f, 0f, 10f));
             (cone.detectionType, cone.OnTriggerAngle, cone.OffTriggerAngle) = (VisibilityDetector.DetectionType.EulerAngle, 10f, 20f);
             skips = new[] { Detector("S1", Vector3.forward, 2), Detector("S2", Vector3.forward, 2) };
@@ -120,7 +125,7 @@ public class SoundAndVisibilityTests : World
         }
         Array.Sort(reliable);
         Assert.Equal(new[] { 4, 5 }, reliable); // every third frame, staggered
-        Assert.True(box.Visible && cone.Visible && fsm.ActiveStateName == "Seen");
+        Assert.True(box.Visible && cone.Visible && !masked.Visible && fsm.ActiveStateName == "Seen");
 
         foreach ((float deg, bool visible) in new[] { (15f, true), (25f, false), (15f, false), (5f, true) })
         {
@@ -138,8 +143,8 @@ public class SoundAndVisibilityTests : World
     public void SwitchesChangeOnlyOutOfSightAndTheGroupReportsOnce()
     {
         Material inv = new Material(Shader.Find("Invisible"));
-        InvisibilitySwitch a = null, b = null;
-        MultipleInvisibleSwitch group = null;
+        InvisibilitySwitch a = null, b = null, t = null, u = null;
+        MultipleInvisibleSwitch group = null, auto = null;
         Fsm fsm = null, toggler = null;
         GameObject c = null;
         Scene(() =>
@@ -147,16 +152,20 @@ public class SoundAndVisibilityTests : World
             (GlobalData.Data = new GameObject("Global").AddComponent<GlobalData>()).InvisibleMaterial = inv;
             Observer();
             group = new GameObject("Group").AddComponent<MultipleInvisibleSwitch>();
-            InvisibilitySwitch Switch(float x)
+            InvisibilitySwitch Switch(float x, Transform parent)
             {
-                VisibilityDetector d = Detector("S", new Vector3(x, 0f, 5f), 0, group.transform);
+                VisibilityDetector d = Detector("S", new Vector3(x, 0f, 5f), 0, parent);
                 d.gameObject.AddComponent<Collider>();
                 InvisibilitySwitch s = d.gameObject.AddComponent<InvisibilitySwitch>();
                 s.Visible = s.DisableColliders = true;
                 s.InitToggleMode = InvisibilitySwitch.ToggleMode.Disappear;
                 return s;
             }
-            (a, b) = (Switch(-1f), Switch(1f));
+            (a, b, t) = (Switch(-1f, group.transform), Switch(1f, group.transform), Switch(0f, null));
+            t.InitToggleMode = InvisibilitySwitch.ToggleMode.Toggle;
+            (auto = new GameObject("Auto").AddComponent<MultipleInvisibleSwitch>()).AutoToggle = true;
+            u = Switch(0f, auto.transform);
+            (u.AppearInstantly, u.DisappearInstantly) = (false, false);
             fsm = Machine(group.gameObject);
             foreach (var (m, e, to) in new[] { (Mode.AllowDisappear, "GONE", "AllowAppear"), (Mode.AllowAppear, "BACK", "DisappearAndDestroy"), (Mode.DisappearAndDestroy, "", "") })
                 fsm.AddState(m.ToString(), new MultipleInvisibleSwitchControl
@@ -173,8 +182,9 @@ public class SoundAndVisibilityTests : World
             toggler.AddState("Wait").AddTransition("FLIP", "Flip");
             toggler.AddState("Flip", new ToggleInvisibility { mode = ToggleInvisibility.Mode.Toggle });
         });
-        List<bool> all = new List<bool>();
+        List<bool> all = new List<bool>(), autoAll = new List<bool>();
         group.OnAllChanged += (v, s) => all.Add(v);
+        auto.OnAllChanged += (v, s) => autoAll.Add(v);
         Material original = b.GetComponent<Renderer>().sharedMaterial;
         bool Hidden(Component s) => s.GetComponent<Renderer>().sharedMaterial == inv && !s.GetComponent<Collider>().enabled;
         void Move(Component s, float z, string state)
@@ -188,6 +198,14 @@ public class SoundAndVisibilityTests : World
         Assert.True(a.Visible && b.Visible && !Hidden(a) && Hidden(c.transform) && toggler.ActiveStateName == "Wait");
         c.GetComponent<PlayMakerFSM>().SendEvent("FLIP");
         Assert.True(c.GetComponent<Renderer>().sharedMaterial != inv && c.GetComponent<Collider>().enabled);
+        void Out(float z) { Move(t, z, "AllowDisappear"); Move(u, z, "AllowDisappear"); }
+        Out(-5f);
+        Assert.True(Hidden(t) && Hidden(u) && auto.ObjectsCanAppear);
+        Out(5f);
+        Out(-5f);
+        Assert.True(t.Visible && !Hidden(t), "a toggle flips each time it leaves sight");
+        Assert.True(u.Visible && !Hidden(u) && !auto.ObjectsCanAppear);
+        Assert.Equal(new[] { false, true }, autoAll);
         Move(a, -5f, "AllowDisappear");
         Assert.True(!a.Visible && Hidden(a) && !Hidden(b));
         Move(a, 5f, "AllowDisappear");

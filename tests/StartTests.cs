@@ -79,6 +79,7 @@ public class StartTests : World, IDisposable
         LevelInit init = Object.FindObjectOfType<LevelInit>();
         LevelStartingPoint point = init.DefaultLevelInit;
         Assert.Equal(point.transform.position, player.transform.position);
+        Assert.True(point.transform.rotation == player.transform.rotation);
         Assert.Equal("Player", player.tag);
         Assert.Equal("Menu", Globals.GetFsmString("CurrentLevel").Value);
         Assert.Equal("", Globals.GetFsmString("CurrentLevelParam").Value);
@@ -220,7 +221,12 @@ public class StartTests : World, IDisposable
         Boot(Device.Rift, "TheChair");
         Assert.Equal("The Chair", Menu.MenuHeading.text);
         Assert.Equal("Normal", Selected());
-        Move(4);
+        Input.SetAxis("Vertical", -1); // held: moves once
+        EngineHost.RunFrames(5);
+        Input.SetAxis("Vertical", 0);
+        EngineHost.RunFrames(1);
+        Assert.Equal("Fast Demo Loop", Selected());
+        Move(3);
         Submit();
         Assert.Equal("Quality Level", Menu.MenuHeading.text);
         string[] rows = Menu.MenuText.text.Replace("\r", "").TrimEnd('\n').Split('\n');
@@ -272,6 +278,7 @@ public class StartTests : World, IDisposable
             LevelStartingPoint chair = Object.FindObjectOfType<LevelStartingPoint>();
             Assert.Equal(mode, chair.FSM.FsmVariables.GetFsmString("RunParam").Value);
             Assert.Equal("", Globals.GetFsmString("CurrentLevelParam").Value);
+            Assert.False(CameraEffects.Current.GetComponent<Animator>().GetBool("FadeIn")); // not faded out
             Move(1);
         }
         Assert.Empty(EngineHost.Errors);
@@ -323,11 +330,15 @@ public class StartTests : World, IDisposable
         EngineHost.RunSeconds(0.25f);
         Assert.InRange(fx.BackgroundFogColor.g, 0.3f, 0.7f);
         CameraEffects.FadeAmbientLight(Color.blue, 0.2f);
-        EngineHost.RunSeconds(3);
+        EngineHost.RunSeconds(0.5f);
         Assert.Equal(Color.white, cam.backgroundColor);
         Assert.Equal(1f, fx.FogStartDistance);
         Assert.Equal(50f, RenderSettings.fogEndDistance);
         Assert.Equal(Color.blue, fx.AmbientLight);
+        // The screen rig's "Main Camera" is the observer; its frustum ends at the far clip the fog set (50).
+        Transform t = cam.transform;
+        Assert.Equal(new[] { true, false, false }, new[] { 10, 60, -1 }.Select(d =>
+            fx.ObserverFrustrum.All(pl => Vector3.Dot(pl.normal, t.position + t.forward * d) + pl.distance > 0)));
 
         Animator animator = fx.GetComponent<Animator>();
         CameraEffects.TriggerAnimation("GlowOff");
@@ -368,6 +379,7 @@ public class StartTests : World, IDisposable
         EngineHost.RunSeconds(0.6f);
         Assert.Equal("Swap", fsm.ActiveStateName);
         Assert.InRange(fx.FogEndDistance, 1f, 90f);
+        Assert.InRange(fx.BackgroundFogColor.r, 0.05f, 0.95f); // green towards white
         Assert.Equal(0, interrupted);
         EngineHost.RunSeconds(1.5f);
         GlobalEvent.Unregister(count, GlobalEventList.Event.PlayerVisionInterrupted);

@@ -124,6 +124,8 @@ public class SwapAndTriggerTests : World
         player.transform.position = new Vector3(0.5f, 0f, 0f);
         Frames(2);
         Assert.True(gate.ActiveStateName == "In" && inside.Value && who.Value == player && sphere.ActiveStateName == "Hit" && count.Value == 1);
+        Frames(3);
+        Assert.True(inside.Value, "kept by the stay messages");
         player.transform.position = new Vector3(5f, 0f, 0f);
         Frames(2);
         Assert.True(gate.ActiveStateName == "Out" && !inside.Value);

@@ -59,6 +59,7 @@ namespace UnityEngine
             RenderSettings.Reset();
             Screen.Reset();
             Cursor.Reset();
+            LayerMask.Reset();
             Random.InitState(0);
             ResetModules();
             ResetPlayMaker();

@@ -75,8 +75,12 @@ namespace UnityEngine
         static readonly string[] layers = new string[32];
         int mask;
 
-        static LayerMask()
+        static LayerMask() { Reset(); }
+
+        // The built-in layers only; user layers named by the host go with the world.
+        internal static void Reset()
         {
+            Array.Clear(layers, 0, layers.Length);
             layers[0] = "Default"; layers[1] = "TransparentFX"; layers[2] = "Ignore Raycast"; layers[4] = "Water"; layers[5] = "UI";
         }
 
@@ -88,7 +92,7 @@ namespace UnityEngine
         // Host side: names a user layer (8..31), as the project's tag manager would.
         public static void DefineLayer(int layer, string name) { layers[layer] = name; }
 
-        public static int NameToLayer(string name) => Array.IndexOf(layers, name);
+        public static int NameToLayer(string name) => name == null ? -1 : Array.IndexOf(layers, name);
     }
 
     public static class Debug
