@@ -44,6 +44,30 @@ public class ForceFieldControl : MonoBehaviour {
 		attenuationInfo = new AttenuationInfo();
 		objectInfo = new ObjectInfo();
 		attenuationDirty = false;
+		if (ActiveForceField == null) {
+			ActiveForceField = GetComponent<IForceField>();
+		}
+		if (ActiveAttenuation == null) {
+			ActiveAttenuation = GetComponent<IForceAttenuation>();
+		}
+	}
+
+	/// <summary>
+	/// Registers this field with the force field object of an entering rigidbody.
+	/// </summary>
+	void OnTriggerEnter (Collider other) {
+		if (other.attachedRigidbody != null && other.attachedRigidbody.GetComponent<ForceFieldObject>() != null) {
+			other.attachedRigidbody.GetComponent<ForceFieldObject>().Register(this);
+		}
+	}
+
+	/// <summary>
+	/// Unregisters this field from the force field object of a leaving rigidbody.
+	/// </summary>
+	void OnTriggerExit (Collider other) {
+		if (other.attachedRigidbody != null && other.attachedRigidbody.GetComponent<ForceFieldObject>() != null) {
+			other.attachedRigidbody.GetComponent<ForceFieldObject>().Unregister(this);
+		}
 	}
 
 	/// <summary>
@@ -51,10 +75,14 @@ public class ForceFieldControl : MonoBehaviour {
 	/// </summary>
 	/// <param name="forceData"></param>
 	public void UpdateForce (ForceFieldObject.ForceData forceData, Transform sourceObject) {
-		// With no field attached the force data is left untouched for this object.
-		if (ActiveForceField == null) {
+		// While disabled, or with no field attached, the force data is left untouched for this object.
+		if (!Enabled || ActiveForceField == null) {
 			// don't do anything, if there is no active field attached.
 			return;
+		}
+
+		if (CancelGravity) {
+			forceData.gravityStrength = 0f;
 		}
 
 		// Attenuation writes into the shared info, so it is restored to full strength (one) before

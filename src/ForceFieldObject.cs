@@ -16,17 +16,33 @@ public class ForceFieldObject : MonoBehaviour {
 
 	/// <summary>
 	/// Runs once per physics step: force data is cleared first, then every registered field adds to
-	/// it in registration order.
+	/// it in registration order, and the result is applied to the rigidbody.
 	/// </summary>
 	void FixedUpdate () {
+		Rigidbody body = GetComponent<Rigidbody>();
 		// first reset and precreate force data
-		forceData.Reset(GetComponent<Rigidbody>().useGravity);
+		forceData.Reset(body.useGravity);
 
 		// update all forcefields
 		foreach (ForceFieldControl ffc in forceFields) {
 			ffc.UpdateForce(forceData, transform);
 		}
 
+		// apply the integrated forces
+		body.AddForce(Vector3.Scale(forceData.force, forceData.forceStrength));
+		body.AddTorque(Vector3.Scale(forceData.torque, forceData.torqueStrength));
+		body.AddTorque(Vector3.Cross(transform.up, forceData.forceTilt));
+		if (body.useGravity) {
+			// the engine already adds one full gravity
+			body.AddForce(Physics.gravity * (forceData.gravityStrength - 1f), ForceMode.Acceleration);
+		}
+		Vector3 velocity = Vector3.Scale(body.velocity, forceData.velocityMod);
+		body.position += forceData.velocityAdd * Time.fixedDeltaTime;
+
+		// apply the limits
+		Vector3 max = forceData.velocityMax;
+		velocity = new Vector3(Mathf.Clamp(velocity.x, -max.x, max.x), Mathf.Clamp(velocity.y, -max.y, max.y), Mathf.Clamp(velocity.z, -max.z, max.z));
+		body.velocity = Vector3.ClampMagnitude(velocity, forceData.velocityMagnitudeMax);
 	}
 
 	/// <summary>
@@ -111,7 +127,8 @@ public class ForceFieldObject : MonoBehaviour {
 		/// <param name="gravity">If true, a full gravity modifier is added</param>
 		public void Reset(bool gravity = true) {
 			force = forceTilt = torque = Vector3.zero;
-			forceStrength = Vector3.one;
+			forceStrength = torqueStrength = velocityMod = Vector3.one;
+			velocityAdd = Vector3.zero;
 			// With gravity off on the rigidbody, gravity strength starts at zero so fields scale
 			// nothing.
 			gravityStrength = gravity ? 1f : 0f;

@@ -6,6 +6,11 @@ using UnityEngine;
 [AddComponentMenu("ForceField/Dampen - Amplify Velocity")]
 public class ForceField_DampAmp : MonoBehaviour, IForceField {
 	/// <summary>
+	/// The velocity factor: below 1 dampens, above 1 amplifies.
+	/// </summary>
+	public float Factor = 1f;
+
+	/// <summary>
 	/// Object info is never requested by this field.
 	/// </summary>
 	public bool NeedsObjectInfo {
@@ -13,12 +18,12 @@ public class ForceField_DampAmp : MonoBehaviour, IForceField {
 	}
 
 	/// <summary>
-	/// Sets the forces.
+	/// Scales the velocity by the factor.
 	/// </summary>
 	/// <param name="forceData"></param>
 	/// <param name="attenuation"></param>
 	/// <param name="objectInfo"></param>
 	public void CalculateForce (ForceFieldObject.ForceData forceData, ForceFieldControl.AttenuationInfo attenuation, ForceFieldControl.ObjectInfo objectInfo) {
-
+		forceData.velocityMod = Vector3.Scale(forceData.velocityMod, Vector3.one + (Factor - 1f) * attenuation.forceStrength);
 	}
 }

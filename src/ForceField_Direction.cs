@@ -7,6 +7,11 @@ using UnityEngine;
 public class ForceField_Direction : MonoBehaviour, IForceField {
 
 	/// <summary>
+	/// The strength of the force.
+	/// </summary>
+	public float Strength = 1f;
+
+	/// <summary>
 	/// No object info is needed by this field.
 	/// </summary>
 	public bool NeedsObjectInfo {
@@ -14,9 +19,9 @@ public class ForceField_Direction : MonoBehaviour, IForceField {
 	}
 
 	/// <summary>
-	/// Empty body: no force is added.
+	/// Adds the force along the field's forward.
 	/// </summary>
 	public void CalculateForce (ForceFieldObject.ForceData forceData, ForceFieldControl.AttenuationInfo attenuation, ForceFieldControl.ObjectInfo objectInfo) {
-
+		forceData.force += Vector3.Scale(transform.forward * Strength, attenuation.forceStrength);
 	}
 }

@@ -6,16 +6,21 @@ using UnityEngine;
 [AddComponentMenu("ForceField/Repel - Attract")]
 public class ForceField_RepelAttract : MonoBehaviour, IForceField {
 	/// <summary>
-	/// This field never asks for object info.
+	/// The strength of the force.
+	/// </summary>
+	public float Strength = 1f;
+
+	/// <summary>
+	/// Needs the object's position relative to the field.
 	/// </summary>
 	public bool NeedsObjectInfo {
-		get { return false; }
+		get { return true; }
 	}
 
 	/// <summary>
-	/// Empty body: no force or torque is added.
+	/// Pushes the object away from the centre; a negative strength pulls it in.
 	/// </summary>
 	public void CalculateForce (ForceFieldObject.ForceData forceData, ForceFieldControl.AttenuationInfo attenuation, ForceFieldControl.ObjectInfo objectInfo) {
-
+		forceData.force += Vector3.Scale(objectInfo.relativePos.normalized * Strength, attenuation.forceStrength);
 	}
 }

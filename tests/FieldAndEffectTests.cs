@@ -131,6 +131,7 @@ public class FieldAndEffectTests : World, IDisposable
         {
             o1 = Make<ForceFieldObject>("O1", V(1, 0, 0), typeof(Rigidbody));
             o1.GetComponent<Rigidbody>().useGravity = false;
+            o1.GetComponent<Rigidbody>().isKinematic = true;
             o2 = Make<ForceFieldObject>("O2", V(3, 0, 0), typeof(Rigidbody));
             o2.GetComponent<Rigidbody>().isKinematic = true;
             f1 = Make<ForceFieldControl>("F1", V(0, 0, 0));
@@ -142,7 +143,10 @@ public class FieldAndEffectTests : World, IDisposable
         });
         o1.Register(f1); o1.Register(f2); o1.Register(f1);
         o2.Register(f1);
+        o1.GetComponent<Rigidbody>().velocity = V(20, 20, 0);
         Run(2);
+        // Clamped per axis to (5, 3), then to a length of 4.
+        Near(V(3.430f, 2.058f, 0), o1.GetComponent<Rigidbody>().velocity);
         Assert.Equal(new[]
         {
             "O1 0 0.5 1 1 0 -", "O1 1 1 2 2 0 (5, 9, 9)4", "O1 2 0.5 1 1 0 (5, 3, 9)4", "O2 0 0.5 3 1 1 -"
@@ -152,6 +156,100 @@ public class FieldAndEffectTests : World, IDisposable
         o1.Unregister(f1);
         Run(1);
         Assert.Equal(new[] { "O1 0 1 2 2 0 -", "O1 1 0.5 1 1 0 (7, 3, 9)6" }, log.Skip(8).Take(2));
+    }
+
+    static ForceFieldControl Field<T>(Vector3 pos) where T : Component
+    {
+        ForceFieldControl f = Make<ForceFieldControl>(typeof(T).Name, pos, typeof(Collider), typeof(T));
+        f.GetComponent<Collider>().isTrigger = true;
+        f.GetComponent<Collider>().size = Vector3.one * 6;
+        return f;
+    }
+    static Rigidbody Body(Vector3 pos, bool gravity = false)
+    {
+        Rigidbody rb = Make<Rigidbody>("Body", pos, typeof(Collider), typeof(ForceFieldObject));
+        rb.useGravity = gravity;
+        return rb;
+    }
+
+    [Fact]
+    public void ADirectionalFieldPushesABodyAlongItsForwardOnlyWhileInside()
+    {
+        Rigidbody body = null;
+        Scene(() =>
+        {
+            ForceFieldControl field = Field<ForceField_Direction>(V(0, 0, 0));
+            field.transform.rotation = Quaternion.LookRotation(V(0, 0, -1));
+            field.GetComponent<ForceField_Direction>().Strength = 2;
+            body = Body(V(-4, 0, 0));
+        });
+        body.velocity = V(8, 0, 0);
+        Run(1);
+        Assert.Equal(0f, body.velocity.z);
+        Run(24);
+        Assert.InRange(body.velocity.z, -1.2f, -0.5f);
+        Run(45);
+        float vz = body.velocity.z;
+        Assert.True(body.position.x > 3.5f && Mathf.Abs(vz + 1.75f) < 0.1f, body.velocity.ToString("F3"));
+        Run(10);
+        Assert.Equal(vz, body.velocity.z);
+        Assert.Equal(8f, body.velocity.x, 3);
+    }
+
+    [Fact]
+    public void RepelAttractPushesFromTheCentreAndCancelGravityHoldsOnlyWhileEnabled()
+    {
+        Rigidbody away = null, pulled = null, floating = null, falling = null;
+        Scene(() =>
+        {
+            Field<ForceField_RepelAttract>(V(0, 0, 0));
+            away = Body(V(1, 0, 0));
+            Field<ForceField_RepelAttract>(V(20, 0, 0)).GetComponent<ForceField_RepelAttract>().Strength = -1;
+            pulled = Body(V(21, 0, 1));
+            Field<ForceField_DampAmp>(V(40, 0, 0)).CancelGravity = true;
+            floating = Body(V(40, 0, 0), true);
+            ForceFieldControl off = Field<ForceField_DampAmp>(V(60, 0, 0));
+            off.CancelGravity = true;
+            off.Enabled = false;
+            falling = Body(V(60, 0, 0), true);
+        });
+        Run(20);
+        Near(V(0.38f, 0, 0), away.velocity);
+        Near(V(-0.269f, 0, -0.269f), pulled.velocity);
+        // Only the step before it entered the field pulled it down.
+        Assert.Equal(-0.196f, floating.velocity.y, 3);
+        Assert.True(falling.velocity.y < -3.5f);
+    }
+
+    [Fact]
+    public void SpinTiltDampCarryAndChaoticFieldsActEachStepAfresh()
+    {
+        Rigidbody spun = null, tilted = null, damped = null, carried = null, shaken = null;
+        Transform mover = null;
+        Scene(() =>
+        {
+            Field<ForceField_Spin>(V(0, 0, 0));
+            spun = Body(V(0, 0, 0));
+            Field<ForceField_Tilt>(V(20, 0, 0));
+            tilted = Body(V(20, 0, 0));
+            Field<ForceField_DampAmp>(V(40, 0, 0)).GetComponent<ForceField_DampAmp>().Factor = 0.9f;
+            damped = Body(V(40, 0, 0));
+            mover = Field<ForceField_Move>(V(60, 0, 0)).transform;
+            carried = Body(V(60, 0, 0));
+            Field<ForceField_Chaotic>(V(80, 0, 0));
+            shaken = Body(V(80, 0, 0));
+        });
+        damped.velocity = V(1, 0, 0);
+        for (int i = 0; i < 20; i++)
+        {
+            mover.position += V(0, 0, 0.05f);
+            Run(1);
+        }
+        Assert.InRange(spun.angularVelocity.y, 1.5f, 2.5f);
+        Assert.True(tilted.transform.up.z > 0.1f && tilted.transform.up.x == 0);
+        Assert.Equal(Math.Pow(0.9, 19), damped.velocity.x, 3);
+        Assert.InRange(carried.position.z, 0.85f, 1f);
+        Assert.True(carried.velocity == Vector3.zero && shaken.velocity != Vector3.zero);
     }
 
     [Fact]
