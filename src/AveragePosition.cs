@@ -1,7 +1,7 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
 
-[ActionCategory(ActionCategory.Vector3), Tooltip("Calculates average position of the objects")]
+[ActionCategory(ActionCategory.Vector3), HutongGames.PlayMaker.Tooltip("Calculates average position of the objects")]
 public class AveragePosition : FsmStateAction
 {
     [UIHint(UIHint.Variable)] public FsmVector3 Result;
@@ -41,7 +41,7 @@ public class AveragePosition : FsmStateAction
         var result = Vector3.zero;
         var initialized = 0;
         // Null entries are skipped and only the non-null transforms are counted toward the
-        // divisor.
+        // divisor; with none, the result is zero.
         foreach (var o in objects)
         {
             if (o != null)
@@ -51,7 +51,7 @@ public class AveragePosition : FsmStateAction
             }
         }
 
-        return result / initialized;
+        return initialized > 0 ? result / initialized : result;
     }
 
 }

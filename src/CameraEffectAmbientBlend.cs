@@ -1,7 +1,7 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
 
-[ActionCategory(ActionCategory.Camera), Tooltip("Blends background color")]
+[ActionCategory(ActionCategory.Camera), HutongGames.PlayMaker.Tooltip("Blends background color")]
 public class CameraEffectAmbientBlend : FsmStateAction
 {
 	public FsmColor SetColor;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
 
-[ActionCategory(ActionCategory.Camera), Tooltip("Blends background blend")]
+[ActionCategory(ActionCategory.Camera), HutongGames.PlayMaker.Tooltip("Blends background blend")]
 public class CameraEffectBackgroundBlend : FsmStateAction
 {
 	public FsmFloat SetBlend;

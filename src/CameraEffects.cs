@@ -84,6 +84,7 @@ public class CameraEffects : MonoBehaviour {
     void Awake()
     {
         Current = this;
+        normalLUT = ColorLut0;
     }
 
     /// <summary>

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using HutongGames.PlayMaker;
 
-[ActionCategory(ActionCategory.Camera), Tooltip("Checks if the camera is faded out")]
+[ActionCategory(ActionCategory.Camera), HutongGames.PlayMaker.Tooltip("Checks if the camera is faded out")]
 public class CheckCameraFade : FsmStateAction
 {
 	public FsmEvent OnFadedOut;

@@ -1,7 +1,7 @@
 using HutongGames.PlayMaker;
 using UnityEngine;
 
-[ActionCategory(ActionCategory.Logic), Tooltip("Evaluate expression and send event")]
+[ActionCategory(ActionCategory.Logic), HutongGames.PlayMaker.Tooltip("Evaluate expression and send event")]
 public class EvaluateExpression : FsmStateAction
 {
     public FsmString expression;
@@ -301,13 +301,15 @@ public class EvaluateExpression : FsmStateAction
 
     /// <summary>
     /// With EveryFrame on, onTrue is sent on every frame that the expression holds, not only when
-    /// it changes.
+    /// it changes; with it off, the action finishes after the first evaluation.
     /// </summary>
     public override void OnEnter()
     {
         storeResult.Value = Evaluate();
         if(storeResult.Value)
             Fsm.Event(onTrue);
+        if (!EveryFrame)
+            Finish();
     }
 
     public override void OnUpdate()
@@ -420,8 +422,8 @@ public class EvaluateExpression : FsmStateAction
 
             Variable compVarA;
 
-            string var = exp.Substring(0, fixIndex);
-            string varB = exp.Substring(opIndex + 1);
+            string var = exp.Substring(0, fixIndex).Trim();
+            string varB = exp.Substring(opIndex + 1).Trim();
             // A right side that starts with a digit is read as an int literal, for example "hp>3";
             // any other right side is read as a variable name.
             if (char.IsDigit(varB[0]))

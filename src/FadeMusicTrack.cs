@@ -1,7 +1,7 @@
 using HutongGames.PlayMaker;
 using UnityEngine;
 
-[ActionCategory(ActionCategory.Audio), Tooltip("Fades Music Track in the music composer")]
+[ActionCategory(ActionCategory.Audio), HutongGames.PlayMaker.Tooltip("Fades Music Track in the music composer")]
 public class FadeMusicTrack : FsmStateAction
 {
 	public AudioClip Track;

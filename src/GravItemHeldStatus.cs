@@ -2,7 +2,7 @@ using UnityEngine;
 
 using HutongGames.PlayMaker;
 [ActionCategory(ActionCategory.StateMachine)]
-[Tooltip("Checks if the grav item is held")]
+[HutongGames.PlayMaker.Tooltip("Checks if the grav item is held")]
 public class GravItemHeldStatus : FsmStateAction {
 
 	[RequiredField]

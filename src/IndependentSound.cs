@@ -43,8 +43,7 @@ public class IndependentSound : MonoBehaviour {
 				// ones in the front
 				int removeCount = clist.Count - maxPerCategory;
 				for (int i = 0; i < removeCount; ++i) {
-					// Stopping ends isPlaying, so those sounds destroy themselves at the end of
-					// their Start loop.
+					// Stopping also destroys the sound, so one trimmed before its Start never plays.
 					clist[i].Stop();
 				}
 				clist.RemoveRange(0, removeCount);
@@ -57,6 +56,7 @@ public class IndependentSound : MonoBehaviour {
 
 	public void Stop() {
 		GetComponent<AudioSource>().Stop();
+		Destroy(gameObject);
 	}
 
 	IEnumerator Start() {

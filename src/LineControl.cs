@@ -25,7 +25,8 @@ public class LineControl : MonoBehaviour {
 	}
 
 	public void LinePulse() {
-		StartCoroutine(DoLinePulse());
+		// Run by the LineInit parent, so a pulse still ends if a LineBlock removes this line.
+		GetComponentInParent<LineInit>().StartCoroutine(DoLinePulse());
 	}
 	private IEnumerator DoLinePulse() {
 		// PulseCount is shared by all lines and counts pulses still travelling.

@@ -2,7 +2,7 @@ using UnityEngine;
 
 using HutongGames.PlayMaker;
 [ActionCategory(ActionCategory.StateMachine)]
-[Tooltip("Controls an MultipleInvisibleSwitch")]
+[HutongGames.PlayMaker.Tooltip("Controls an MultipleInvisibleSwitch")]
 public class MultipleInvisibleSwitchControl : FsmStateAction {
 	public enum ChangeMode 
 	{

@@ -82,8 +82,8 @@ public class MusicComposer : MonoBehaviour {
     }
 
     /// <summary>
-    /// Silent tracks are dropped at once, and audible ones warble in pitch and fade over 3 to 6
-    /// seconds.
+    /// Silent tracks are dropped at once, and audible ones warble in pitch and fade from their
+    /// volume over 3 to 6 seconds, then are dropped too.
     /// </summary>
     public static void GlitchMusic() {
         foreach (var e in playingTracks) {
@@ -99,6 +99,7 @@ public class MusicComposer : MonoBehaviour {
 
     IEnumerator GlitchTrack(AudioSource source, float time) {
         float lerp = 0;
+        float volume = source.volume;
         float seed = UnityEngine.Random.Range(0f,1024f);
 
         float point = UnityEngine.Random.Range(0f,1024f);
@@ -107,11 +108,12 @@ public class MusicComposer : MonoBehaviour {
             // Pitch wanders between 0.5 and 2 and is scaled by the remaining fraction, so it falls
             // toward 0 as the fade ends.
             source.pitch = Mathf.Lerp(0.5f, 2f, Mathf.PerlinNoise (point, seed)) * (1-lerp);
-            source.volume = Mathf.Clamp01(1 - lerp);
+            source.volume = volume * Mathf.Clamp01(1 - lerp);
 
             yield return new WaitForFixedUpdate();
             lerp += Time.fixedDeltaTime / time;
         }
-
+        source.Stop();
+        Destroy(source);
     }
 }

@@ -164,9 +164,9 @@ public class PlayerInteraction : MonoBehaviour
         for(float f = 0; f < 1;)
         {
             gravAttractSound.pitch = CurveShape.Exp(f) * 5;
-            // The offset goes through InverseTransformDirection, so the target moves with the hand
+            // The offset goes through TransformDirection, so the target moves with the hand
             // while in flight.
-            t.position = Vector3.Lerp(origpos, rightHandPosition.position + rightHandPosition.InverseTransformDirection(item.offset), CurveShape.Exp(f));
+            t.position = Vector3.Lerp(origpos, rightHandPosition.position + rightHandPosition.TransformDirection(item.offset), CurveShape.Exp(f));
             t.localRotation = Quaternion.Lerp(origrot, rightHandPosition.rotation, CurveShape.Exp(f));
 
             yield return new WaitForEndOfFrame();

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using HutongGames.PlayMaker;
 [ActionCategory(ActionCategory.Audio)]
-[Tooltip("Fades Music Track in the music composer")]
+[HutongGames.PlayMaker.Tooltip("Fades Music Track in the music composer")]
 public class SetupMusicTracks : FsmStateAction {
 	public AudioClip[] Tracks;
 	public FsmFloat FadeTime;

@@ -116,11 +116,12 @@ public static class UnityExtend {
 		rigidbody.angularVelocity = setting.angularVelocity;
 		rigidbody.centerOfMass = setting.centerOfMass;
 		rigidbody.collisionDetectionMode = setting.collisionDetectionMode;
+		// freezeRotation goes before constraints, which hold any partial rotation freeze.
+		rigidbody.freezeRotation = setting.freezeRotation;
 		// Velocity is set last, after kinematic and constraints are restored.
 		rigidbody.constraints = setting.constraints;
 		rigidbody.detectCollisions = setting.detectCollisions;
 		rigidbody.drag = setting.drag;
-		rigidbody.freezeRotation = setting.freezeRotation;
 		rigidbody.inertiaTensor = setting.inertiaTensor;
 		rigidbody.inertiaTensorRotation = setting.inertiaTensorRotation;
 		rigidbody.interpolation = setting.interpolation;

@@ -5,7 +5,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 
 [ActionCategory(ActionCategory.Object)]
-[Tooltip("Updates the keys of a swap objects target")]
+[HutongGames.PlayMaker.Tooltip("Updates the keys of a swap objects target")]
 public class UpdateSwapObjectsKeys : FsmStateAction
 {
     public enum Mode

@@ -2,7 +2,7 @@ using UnityEngine;
 using HutongGames.PlayMaker;
 
 [ActionCategory(ActionCategory.Renderer)]
-[Tooltip("Sends events when the object becomes visible and invisible")]
+[HutongGames.PlayMaker.Tooltip("Sends events when the object becomes visible and invisible")]
 public class VisibilityDetectorEvents : FsmStateAction
 {
 	[RequiredField]

@@ -47,6 +47,18 @@ public class DeviceAndTransformTests : World, IDisposable
     }
 
     [Fact]
+    public void RigidbodySnapshotRestoresAPartialRotationFreeze()
+    {
+        Rigidbody body = Make<Rigidbody>("Box", V(0, 0, 0));
+        RigidbodyConstraints frozen = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezePositionY;
+        body.constraints = frozen;
+        UnityExtend.RigidbodySetting saved = UnityExtend.SaveRigidbody(body);
+        body.constraints = RigidbodyConstraints.None;
+        UnityExtend.LoadRigidbody(saved, body);
+        Assert.Equal(frozen, body.constraints);
+    }
+
+    [Fact]
     public void TransformUpdateMovesAroundItsBase()
     {
         TransformUpdate a = null, b = null, c = null;

@@ -100,6 +100,13 @@ public class PlayMakerJobsTests : World
         Run(1);
         Assert.False(output.Value);
         Assert.Equal("Off", Active(p));
+
+        // A delay shorter than one step flips in the step of the change, with the new output's event.
+        ((SmoothBool)p.Fsm.GetState("Off").Actions[0]).DelayBeforeOn = 0.1f;
+        input.Value = true;
+        Run(1);
+        Assert.True(output.Value);
+        Assert.Equal("On", Active(p));
         NoErrors();
     }
 
@@ -132,14 +139,14 @@ public class PlayMakerJobsTests : World
         Run(5);
         Assert.Equal("Done", Active(p));
 
-        profile.Value = "Other";
-        p.SendEvent("GO");
-        Assert.Equal("Finished", Active(p));
-        flag.Value = true;
+        profile.Value = "Other"; // no match: the event is sent next frame, unless told not to fire
         p.SendEvent("GO");
         Assert.Equal("Wait", Active(p));
         Run(1);
         Assert.Equal("Done", Active(p));
+        flag.Value = true;
+        p.SendEvent("GO");
+        Assert.Equal("Finished", Active(p));
 
         profile.Value = "Manual";
         foreach (var press in new System.Action[] { () => Input.PressKey(KeyCode.Space), () => Input.PressButton("Submit") })

@@ -377,8 +377,9 @@ public class PlayerJobsTests : World
         Assert.Equal(new[] { n[0] }, m.GetComponents<AudioSource>());
         Assert.InRange(n[0].pitch, 0.01f, 1.99f);
         Assert.NotEqual(1f, n[0].pitch);
+        Assert.InRange(n[0].volume, 0.3f, 0.4f); // fades from its own volume
         EngineHost.RunSeconds(7);
-        Assert.InRange(n[0].volume, 0f, 0.05f);
+        Assert.Empty(m.GetComponents<AudioSource>());
         Assert.Empty(EngineHost.Errors);
     }
 }

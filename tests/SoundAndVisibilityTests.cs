@@ -42,6 +42,11 @@ public class SoundAndVisibilityTests : World
         Assert.True(third == null && second != null);
         Frames(15);
         Assert.True(second == null);
+        // Sounds trimmed in the frame they are made never play.
+        IndependentSound Make() => IndependentSound.PlayAt(clip, Vector3.one, category: "p5b", maxPerCategory: 2);
+        IndependentSound early = Make(), middle = Make(), last = Make();
+        Frames(1);
+        Assert.True(early == null && last.GetComponent<AudioSource>().isPlaying);
 
         GameObject can = new GameObject("Can");
         AudioSource src = can.AddComponent<AudioSource>();

@@ -14,4 +14,11 @@ namespace UnityEngine
     {
         public AddComponentMenu(string menuName) { }
     }
+
+    // The engine's inspector tooltip; beside PlayMaker's own it makes a bare [Tooltip] ambiguous, as in the engine.
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class TooltipAttribute : Attribute
+    {
+        public TooltipAttribute(string tooltip) { }
+    }
 }

@@ -50,9 +50,9 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				if (audioSource != null)
                  {
-                     // A finishTime of 0 waits for the clip to end; a positive value finishes once
-                     // playback passes that many seconds.
-                     if ((!audioSource.isPlaying && finishTime.Value == 0) || (finishTime.Value > 0 && audioSource.time > finishTime.Value))
+                     // The action finishes when the clip ends, or earlier once a positive finishTime
+                     // is passed.
+                     if (!audioSource.isPlaying || (finishTime.Value > 0 && audioSource.time > finishTime.Value))
                      {
                      		Finish ();
 							// The added source is destroyed once finished, so the target is not

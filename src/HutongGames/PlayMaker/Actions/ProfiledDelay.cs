@@ -37,9 +37,9 @@ namespace HutongGames.PlayMaker.Actions {
 				AudioSource.PlayClipAtPoint(global::GlobalData.Data.ChimeSound, Vector3.zero);
 			}
 
-			// Zero finishes at once unless told not to, though the event is only sent from
-			// OnUpdate.
-			if (time == 0f && !DoNotFireIfNoProfileMatch.Value) {
+			// Zero (no match) finishes at once without the event when told not to fire; otherwise
+			// OnUpdate sends it.
+			if (time == 0f && DoNotFireIfNoProfileMatch.Value) {
 				Finish();
 			}
 

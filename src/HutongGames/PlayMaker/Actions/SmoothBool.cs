@@ -56,9 +56,8 @@ namespace HutongGames.PlayMaker.Actions
 				if (changeTimeout <= 0) {
 					// flip state
 					OutputBool.Value = InputBool.Value;
-					// lastInput still holds this step's input, so the event matches the new
-					// output.
-					Fsm.Event (lastInput ? OnTrue : OnFalse);
+					// The event matches the new output.
+					Fsm.Event (OutputBool.Value ? OnTrue : OnFalse);
 				}
 			}
 			lastInput = InputBool.Value;
